@@ -1,0 +1,14 @@
+namespace lanlaLor.ViewModels
+{
+    using Prism.Mvvm;
+
+    /// <summary>
+    /// Has no state or behaviour; it only derives from BindableBase.
+    /// </summary>
+    public class NaviPageViewModel : BindableBase
+    {
+        public NaviPageViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace lanlaLor.Views
+{
+    public partial class EnvirProtectMonHomePage : ContentPage
+    {
+        public EnvirProtectMonHomePage()
+        {
+            // Builds the tiles; Prism autowires the view model that supplies their tap commands.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Prism.Unity;
+using Prism.Ioc;
+using lanlaLor.Views;
+using Prism.Navigation;
+using lanlaLor.ViewModels;
+
+namespace lanlaLor.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LYIPCCPP6Page : ContentPage
+    {
+        /// <summary>
+        /// All values on this page come through bindings; the page itself holds no logic.
+        /// </summary>
+        public LYIPCCPP6Page()
+        {
+            InitializeComponent();
+        }
+    }
+}
