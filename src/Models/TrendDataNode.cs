@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PropertyChanged;
-using lanlaLor.Services;
 using lanlaLor.ViewModels;
 
 namespace lanlaLor.Models

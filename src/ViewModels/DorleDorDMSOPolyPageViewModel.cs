@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using lanlaLor.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Prism.AppModel;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;

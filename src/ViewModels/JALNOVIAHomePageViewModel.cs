@@ -6,9 +6,7 @@ using Prism.Navigation;
 using Prism.Commands;
 using lanlaLor.Views;
 using Newtonsoft.Json;
-using Prism.AppModel;
 using Acr.UserDialogs;
-using Syncfusion.Data;
 
 
 namespace lanlaLor.ViewModels

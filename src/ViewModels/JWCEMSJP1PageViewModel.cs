@@ -9,8 +9,6 @@ using Xamarin.Forms;
 using Prism.Navigation;
 using XFLib.Services;
 using lanlaLor.Models;
-using Newtonsoft.Json.Schema;
-using Syncfusion.DataSource.Extensions;
 using Device = Xamarin.Forms.Device;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

@@ -19,7 +19,7 @@ namespace lanlaLor.ViewModels
     /// appear on screen.
     /// </summary>
     [AddINotifyPropertyChangedInterface]
-    public class JWCWMSD01PageViewModel : INavigationAware, INavigatedAware
+    public class JWCWMSD01PageViewModel : System.ComponentModel.INotifyPropertyChanged, INavigationAware, INavigatedAware
     {
         readonly INavigationService navigationService;
 

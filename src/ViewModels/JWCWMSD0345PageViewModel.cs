@@ -10,7 +10,6 @@ using Acr.UserDialogs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism.Navigation;
-using Syncfusion.XForms.PullToRefresh;
 using lanlaLor.Models;
 using XFLib.Services;
 using Xamarin.Essentials;

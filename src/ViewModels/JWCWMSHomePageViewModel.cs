@@ -7,7 +7,6 @@ using Prism.Navigation;
 using PropertyChanged;
 using System.ComponentModel;
 using lanlaLor.Helpers;
-using lanlaLor.Services;
 
 namespace lanlaLor.ViewModels
 {

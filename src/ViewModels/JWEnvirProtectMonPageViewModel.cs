@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism.Commands;
-using Prism.Common;
 using Prism.Mvvm;
 using Prism.Navigation;
 using PropertyChanged;

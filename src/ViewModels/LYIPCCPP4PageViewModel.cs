@@ -14,7 +14,6 @@ using System.Threading.Tasks;
 using lanlaLor.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using XFLib.Message;
 using XFLib.Services;
 
 namespace lanlaLor.ViewModels

@@ -4,7 +4,6 @@ using Prism.Navigation;
 using Syncfusion.SfChart.XForms;
 using Syncfusion.XForms.Buttons;
 using lanlaLor.Models;
-using lanlaLor.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PropertyChanged;

@@ -12,10 +12,8 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Services;
-using Syncfusion.DataSource.Helpers;
 using Xamarin.Forms;
 using lanlaLor.Models;
-using XFLib.Extensions;
 using XFLib.Services;
 
 namespace lanlaLor.ViewModels

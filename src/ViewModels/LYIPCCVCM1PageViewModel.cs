@@ -9,7 +9,6 @@ using lanlaLor.Views;
 using System.ComponentModel;
 using PropertyChanged;
 using lanlaLor.Models;
-using Prism.AppModel;
 using Prism.Commands;
 using Xamarin.Essentials;
 using XFLib.Services;

@@ -5,14 +5,12 @@ using System.Net.Http.Headers;
 
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfChart.XForms;
-using Syncfusion.Licensing;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using lanlaLor.Views;
 using lanlaLor.Models;
 
-using XFLib.Extensions;
 using XFLib.Services;
 
 using Acr.UserDialogs;

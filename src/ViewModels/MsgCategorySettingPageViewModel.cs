@@ -16,7 +16,6 @@ using Xamarin.Essentials;
 using XFLib.Services;
 
 
-using lanlaLor.Common;
 using lanlaLor.Models;
 using lanlaLor.Views;
 using XFLib.Models;

@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using lanlaLor.Models;
 using System.Net.Http;
 using Newtonsoft.Json;
-using lanlaLor.Resources;
 using System.Threading.Tasks;
 using System.Net.Http.Headers;
 using System.Net;

@@ -1,8 +1,11 @@
+using Prism.Navigation;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Syncfusion.SfChart.XForms;
 
 namespace lanlaLor.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class JWCEMSJP3Page : ContentPage
     {
         /// <summary>
@@ -10,6 +13,8 @@ namespace lanlaLor.Views
         /// </summary>
         public JWCEMSJP3Page()
         {
+            // Builds the controls declared in the XAML, which the attribute above compiles at
+            // build time.
             InitializeComponent();
         }
     }

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using Syncfusion.DataSource;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Syncfusion.SfListView.XForms;
 
 namespace lanlaLor.Views
 {

@@ -9,6 +9,7 @@ namespace lanlaLor.Views
         public LYIPCCUT1Page()
         {
             // Builds the XAML layout; named elements are null until this runs.
+            // Builds the XAML layout; named elements stay null until this runs.
             InitializeComponent();
         }
     }

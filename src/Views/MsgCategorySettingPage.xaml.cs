@@ -1,4 +1,3 @@
-using Prism.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
