@@ -18,9 +18,9 @@ namespace lanlaLor.Tests
         const string CaFile = "/tmp/lanlalor-test/ca.pem";
 
         readonly ServerHost server;
-        readonly string deviceFolder;
 
         public string DataFile { get; }
+        public string DeviceFolder { get; }
         public Phone Phone { get; private set; }
 
         Harness(bool fromNotification)
@@ -29,7 +29,7 @@ namespace lanlaLor.Tests
             Directory.CreateDirectory(work);
             DataFile = Path.Combine(work, "data.json");
             File.Copy(Path.Combine(RepoRoot(), "stubs", "Server", "data.json"), DataFile);
-            deviceFolder = Path.Combine(work, "device");
+            DeviceFolder = Path.Combine(work, "device");
             server = ServerHost.Start(DataFile, CaFile);
             Phone = StartPhone(fromNotification);
         }
@@ -38,7 +38,7 @@ namespace lanlaLor.Tests
 
         Phone StartPhone(bool fromNotification) => Phone.Start(new PhoneOptions
         {
-            DataFolder = deviceFolder,
+            DataFolder = DeviceFolder,
             ProxyUri = server.ProxyUri,
             FromNotification = fromNotification,
         });

@@ -7,5 +7,6 @@ namespace lanlaLor.Models
     {
         public string server { get; set; }
         public string tag { get; set; }
+        public string piwebid { get; set; }
     }
 }

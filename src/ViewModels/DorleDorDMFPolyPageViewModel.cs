@@ -501,38 +501,7 @@ namespace lanlaLor.ViewModels
                     {
                         for (int i = 0; i < aiJsonDataCollection.Count + diJsonDataCollection.Count; i++)
                         {
-                            if (i < aiJsonDataCollection.Count)
-                            {
-                                try
-                                {
-                                    var Url3 = "https://historian.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
-                                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<PI_WEB_API_BASIC_CREDENTIALS>");
-                                    var response3 = await client.GetAsync(Url3);
-                                    response3.EnsureSuccessStatusCode();
-                                    var responseBody3 = await response3.Content.ReadAsStringAsync();
-                                    var Obj11 = JObject.Parse(responseBody3);
-                                    var rv11 = Obj11["Links"]["Value"];
-                                    var pivalue11 = rv11.ToString();
-
-                                    var response11 = await client.GetAsync(pivalue11);
-                                    response11.EnsureSuccessStatusCode();
-                                    var responseBody11 = await response11.Content.ReadAsStringAsync();
-                                    var Obj = JObject.Parse(responseBody11);
-                                    // On a refresh, the analog value is always converted as a
-                                    // number. There is no check for a state object here as there
-                                    // is on the first pass.
-                                    Jarr41 = Convert.ToDouble(Obj["Value"].Value<JValue>());
-                                    Jarr42 = Convert.ToString(Obj["Timestamp"].Value<JValue>());
-                                    // Data2[i] is addressed by the loop index, so this write
-                                    // relies on Data2 having one row per tag, in tag-list order.
-                                    Data2[i].Value = Jarr41.ToString("0.00");
-                                    Data2[i].TimeStamp = Convert.ToDateTime(DateTime.Parse(Jarr42).ToString("yyyy/MM/dd HH:mm:ss")).AddHours(+8).ToString("yyyy/MM/dd HH:mm:ss");
-                                }
-                                catch (HttpRequestException ex)
-                                {
-                                }
-                            }
-                            else
+                            if (i >= aiJsonDataCollection.Count)
                             {
                                 try
                                 {
@@ -549,11 +518,40 @@ namespace lanlaLor.ViewModels
                                     response11.EnsureSuccessStatusCode();
                                     var responseBody11 = await response11.Content.ReadAsStringAsync();
                                     var Obj = JObject.Parse(responseBody11);
+                                    // A digital tag takes Value.Name as its text, as on the
+                                    // first pass.
+                                    Jarr21 = Convert.ToString(Obj["Value"]["Name"].Value<JValue>());
+                                    Jarr42 = Convert.ToString(Obj["Timestamp"].Value<JValue>());
+                                    // Data2[i] is addressed by the loop index, so this write
+                                    // relies on Data2 having one row per tag, in tag-list order.
+                                    Data2[i].Value = Jarr21;
+                                    Data2[i].TimeStamp = Convert.ToDateTime(DateTime.Parse(Jarr42).ToString("yyyy/MM/dd HH:mm:ss")).AddHours(+8).ToString("yyyy/MM/dd HH:mm:ss");
+                                }
+                                catch (HttpRequestException ex)
+                                {
+                                }
+                            }
+                            else
+                            {
+                                try
+                                {
+                                    var Url3 = "https://historian.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
+                                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<PI_WEB_API_BASIC_CREDENTIALS>");
+                                    var response3 = await client.GetAsync(Url3);
+                                    response3.EnsureSuccessStatusCode();
+                                    var responseBody3 = await response3.Content.ReadAsStringAsync();
+                                    var Obj11 = JObject.Parse(responseBody3);
+                                    var rv11 = Obj11["Links"]["Value"];
+                                    var pivalue11 = rv11.ToString();
+
+                                    var response11 = await client.GetAsync(pivalue11);
+                                    response11.EnsureSuccessStatusCode();
+                                    var responseBody11 = await response11.Content.ReadAsStringAsync();
+                                    var Obj = JObject.Parse(responseBody11);
                                     double test;
-                                    // On a refresh, digital values get the same numeric check and
-                                    // state list that analog values get on the first pass. A state
-                                    // outside the list leaves the row's earlier Value and
-                                    // TimeStamp as they were.
+                                    // Analog values get the same numeric check and state list as
+                                    // on the first pass. A state outside the list leaves the row's
+                                    // earlier Value and TimeStamp as they were.
                                     if (double.TryParse(Obj["Value"].ToString(), out test))
                                     {
                                         Jarr41 = Convert.ToDouble(Obj["Value"].Value<JValue>());

@@ -358,8 +358,8 @@ namespace lanlaLor.ViewModels
         }
 
         /// <summary>
-        /// IsRunning1 drives the first section's busy indicator and IsRunning2 the second's. Only
-        /// setAsyncData1 and setAsyncData2 change them; timer refreshes never do.
+        /// IsRunning1 drives both sections' busy indicators during a load; IsRunning2 is true after
+        /// it. Only setAsyncData1 and setAsyncData2 change them; timer refreshes never do.
         /// </summary>
         private bool _IsRunning1;
         public bool IsRunning1

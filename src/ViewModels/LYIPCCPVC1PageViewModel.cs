@@ -471,11 +471,11 @@ namespace lanlaLor.ViewModels
                     {
                         countData.Add(new LinkValue2()
                         {
-                            Value = "No data.",
+                            Value = 0,
                             Count = 0,
                             ColumnSpan = 0,
                         });
-                        count = countData.Count.ToString();
+                        count = "0";
                     }
                     else
                     {

@@ -1091,8 +1091,9 @@ namespace lanlaLor.ViewModels
                 // boundaryType=Inside asks only for recorded values inside the window.
                 // selectedFields trims the response to each item's Timestamp and Value, which is
                 // all the loop below reads.
-                string url = string.Format("https://pivision.example/piwebapi/streamsets/{0}/recorded?startTime={1}&endTime={2}&boundaryType=Inside&selectedFields=Items.Timestamp;Items.Value", webid.piwebid, starty, endy);
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");
+                webid.piwebid = Convert.ToString(JObject.Parse(await client.GetStringAsync(string.Format("https://pivision.example/piwebapi/points?path=\\\\{0}\\{1}", webid.server, webid.tag)))["WebId"]);
+                string url = string.Format("https://pivision.example/piwebapi/streamsets/{0}/recorded?startTime={1}&endTime={2}&boundaryType=Inside&selectedFields=Items.Timestamp;Items.Value", webid.piwebid, starty, endy);
                 HttpResponseMessage response = await client.GetAsync(url);
                 response.EnsureSuccessStatusCode();
 

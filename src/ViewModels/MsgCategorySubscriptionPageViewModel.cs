@@ -227,7 +227,7 @@ namespace lanlaLor.ViewModels
                                 }
                                 if (!this.msgUpdateSubBatchManager.Items.IsSuccessful)
                                 {
-                                    await dialogService.DisplayAlertAsync("警告", $"訊息訂閱更新失敗 : {msgSubscriptionUpdateManager.Items.ErrMsg}", "確定");
+                                    await dialogService.DisplayAlertAsync("警告", $"訊息訂閱更新失敗 : {msgUpdateSubBatchManager.Items.ErrMsg}", "確定");
                                     return;
                                 }
                             }

@@ -25,7 +25,8 @@ namespace Device
             get { lock (open) return open.ToArray(); }
         }
 
-        public bool IsLoading => Open.Any(d => d.IsLoading);
+        // A loading message under an alert waits for the alert's answer, so it doesn't count as work under way.
+        public bool IsLoading => Open.Any(d => d.IsLoading) && !Open.Any(d => !d.IsLoading);
 
         // The oldest alert takes the answer: ok presses its accept button (its only button when it has one),
         // cancel its cancel button.

@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Threading;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 namespace Device
 {
@@ -79,8 +80,8 @@ namespace Device
                 case "cancel":
                     return dialogs.AnswerOldest(verb == "ok") ? null : "no alert is open";
             }
-            if (!new[] { "tap", "type", "pick", "date", "time", "toggle", "swipe", "drag" }.Contains(verb))
-                return $"unknown command {verb} (tap N, type N text, pick N item, date N yyyy-MM-dd, time N HH:mm, toggle N, swipe N, drag N M, back, menu, ok, cancel, wait S, screen, quit)";
+            if (!new[] { "tap", "type", "pick", "date", "time", "toggle", "swipe", "drag", "scroll", "refresh" }.Contains(verb))
+                return $"unknown command {verb} (tap N, type N text, pick N item, date N yyyy-MM-dd, time N HH:mm, toggle N, swipe N, drag N M, scroll N, refresh N, back, menu, ok, cancel, wait S, screen, quit)";
             if (item == null)
                 return $"no element {(parts.Length > 0 ? parts[0] : "")} on the screen";
             switch (verb)
@@ -130,6 +131,16 @@ namespace Device
                     if (!(item.Target is View host && host.Parent?.Parent is SfListView swiped))
                         return $"{item.Number} is not a list item";
                     return swiped.SwipeItem(host.BindingContext) == null ? $"{item.Number} cannot be swiped" : null;
+                case "scroll":
+                    if (item.List == null)
+                        return $"{item.Number} is not a list row";
+                    ((IListViewController)item.List).SendCellAppearing((Cell)item.Target);
+                    return null;
+                case "refresh":
+                    if (item.List == null || !item.List.IsPullToRefreshEnabled)
+                        return $"{item.Number} is not a row of a list that refreshes";
+                    ((IListViewController)item.List).SendRefreshing();
+                    return null;
                 case "drag":
                     var target = int.TryParse(argument, out var to) ? model.Get(to) : null;
                     if (!(item.Target is View dragged && dragged.Parent?.Parent is SfListView list && dragged.Parent is Layout<View> items))
