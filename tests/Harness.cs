@@ -92,6 +92,7 @@ namespace lanlaLor.Tests
         {
             Phone.Dispose();
             server.Dispose();
+            Directory.Delete(Path.GetDirectoryName(DataFile), true);
         }
     }
 }
