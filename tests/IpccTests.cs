@@ -166,8 +166,8 @@ namespace lanlaLor.Tests
         {
             using var h = Harness.Start();
             OpenIpcc(h);
-            // UT2 shows the Units of the event point's records; UT3 and VCM3 the first record of the last day.
-            CheckUnit(h, "UT2", Ppm, tag => (string)h.Data["tags"].AsArray().First(t => (string)t["name"] == tag)["units"],
+            // UT2 shows the Units of the event point's records (the Server's count of the last day's); UT3 and VCM3 the first record of the last day.
+            CheckUnit(h, "UT2", Ppm, tag => Between(h, tag, DateTime.Now.AddDays(-1), DateTime.Now).Count().ToString(),
                 "2512_NH3 2513_CL2 2514_HCL 2515_NH3 2516_CL2 2517_HCL", "2518_HCL 2519_CL2");
             string First(string tag) => ((double)Between(h, tag, DateTime.Now.AddDays(-1), DateTime.Now).First()["value"]).ToString();
             CheckUnit(h, "UT3", m => m == "OPACITY" || m == "O2" ? " %" : m == "TEMP" ? " ℃" : m == "FLOW" ? " M/s" : " ppm", First,

@@ -14,7 +14,7 @@ namespace Server
         /// <summary>
         /// Routes. Beside PI's own link names, a point's Links carry the names the pages read:
         /// Data, Recorded and Slope lead to the recorded values (whose answer also carries Count
-        /// and Units beside Items), Counter to the count of recorded values (today by default) as
+        /// and Units, both the number of Items), Counter to the count of recorded values (today by default) as
         /// {Timestamp, Value}.
         /// </summary>
         public static void Map(WebApplication app, DataStore store)
@@ -279,7 +279,8 @@ namespace Server
                 ["Links"] = new JObject(),
                 ["Items"] = new JArray(items),
                 ["Count"] = items.Count,
-                ["Units"] = tag.Units ?? "",
+                // Not PI's: the one page that reads Units (UT2) shows it as the count of events.
+                ["Units"] = items.Count,
                 ["UnitsAbbreviation"] = tag.Units ?? "",
             };
             return null;
