@@ -93,13 +93,28 @@ namespace lanlaLor.Tests
             screen = h.Phone.Do($"pick {h.Phone.Find("[picker]")} 小時");
             Assert.Contains("預估查詢資料約 7 筆", screen);
             screen = h.Tap("[button] 查詢");
-            Assert.Contains($"[series] LY_PVC1_2520_CL2_PE2: 8 points, last {day:yyyy-MM-dd} 15:30:00", screen);
+            AssertLast(h, screen, "LY_PVC1_2520_CL2_PE2", 8, day.AddHours(15.5));
 
             screen = h.Tap("[button] ◀");
-            Assert.Contains($"[series] LY_PVC1_2520_CL2_PE2: 8 points, last {day:yyyy-MM-dd} 08:30:00", screen);
-            Assert.Contains($"[series] LY_PVC1_2521_HCL_PE2: 8 points, last {day:yyyy-MM-dd} 08:30:00", screen);
+            AssertLast(h, screen, "LY_PVC1_2520_CL2_PE2", 8, day.AddHours(8.5));
+            AssertLast(h, screen, "LY_PVC1_2521_HCL_PE2", 8, day.AddHours(8.5));
             screen = h.Tap("[button] ▶");
-            Assert.Contains($"[series] LY_PVC1_2520_CL2_PE2: 8 points, last {day:yyyy-MM-dd} 15:30:00", screen);
+            AssertLast(h, screen, "LY_PVC1_2520_CL2_PE2", 8, day.AddHours(15.5));
+        }
+
+        // The tag's series shows count points, the last at that local time with the data file's value there:
+        // the value recorded then, or the line between the two recorded around it.
+        static void AssertLast(Harness h, string screen, string tag, int count, DateTime last)
+        {
+            var m = Regex.Match(screen, $@"\[series\] {tag}: {count} points, last {last:yyyy-MM-dd HH:mm:ss} = (\S+)");
+            Assert.True(m.Success, screen);
+            double hoursAgo = (DateTime.Now - last).TotalHours;
+            var values = Recorded(h, tag);
+            var before = values.Last(v => v.HoursAgo >= hoursAgo);
+            var after = values.First(v => v.HoursAgo <= hoursAgo);
+            double a = before.Value.GetValue<double>(), b = after.Value.GetValue<double>();
+            double expected = before.HoursAgo == after.HoursAgo ? a : a + (b - a) * (before.HoursAgo - hoursAgo) / (before.HoursAgo - after.HoursAgo);
+            Assert.InRange(double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), expected - 0.001, expected + 0.001);
         }
 
         // The tag's recorded values in the data file ("*-Nh" / "*-Nm"), oldest first.
