@@ -76,8 +76,14 @@ namespace lanlaLor.Tests
         public void TappingOneMarksItReadAndMarkAllMarksEveryLoadedOne()
         {
             using var h = Harness.Start();
-            var rows = Rows(OpenList(h));
             var messages = Messages(h);
+            // The home menu's 訊息列表 shows the unread count as its badge.
+            int unread = messages.Count(m => !m.Read);
+            h.LogIn();
+            Assert.True(h.Phone.WaitFor($"[item] {unread} | 訊息列表", 15), h.Phone.Screen());
+            h.Tap("訊息列表");
+            Assert.True(h.Phone.WaitFor("[row]", 15), h.Phone.Screen());
+            var rows = Rows(h.Phone.Screen());
             // An unread message that names no tag, so the list stays on show.
             int index = messages.FindIndex(m => !m.Read && m.Tag == "" && !m.Text.Contains(':'));
             var one = messages[index];
@@ -88,7 +94,10 @@ namespace lanlaLor.Tests
             var read = Messages(h).ToDictionary(m => m.Id, m => m.Read);
             Assert.True(read[one.Id]);
             Assert.Equal(messages.Count(m => m.Read) + 1, read.Values.Count(r => r));
+            Assert.Contains($"[item] {unread - 1} | 訊息列表", h.Phone.Do("back"));
 
+            h.Tap("訊息列表");
+            Assert.True(h.Phone.WaitFor("[row]", 15), h.Phone.Screen());
             rows = Rows(h.Tap("全部已讀"));
             Assert.All(rows, r => Assert.True(r.Read));
             read = Messages(h).ToDictionary(m => m.Id, m => m.Read);
@@ -218,6 +227,15 @@ namespace lanlaLor.Tests
             File.WriteAllText(h.DataFile, data.ToJsonString());
             h.Tap("完成");
             Assert.True(h.Phone.WaitFor($"訊息訂閱更新失敗 : 查無訊息代碼: {removed}", 10), h.Phone.Screen());
+
+            // After the filter is cleared each toggle counts once: checking every box one by one offers 全不選.
+            h.Phone.Do("ok");
+            screen = h.Phone.Do($"type {h.Phone.Find("[search]")} ");
+            Assert.Equal(shown.Select(s => s.Name), Switches(screen).Select(s => s.Name));
+            foreach (var s in Switches(screen))
+                screen = h.Phone.Do($"toggle {s.Box}");
+            Assert.All(Switches(screen), s => Assert.True(s.On));
+            Assert.Contains("[tap] 全不選", screen);
         }
     }
 }

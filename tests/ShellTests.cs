@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xamarin.Forms;
 using Xunit;
 
@@ -10,10 +11,10 @@ namespace lanlaLor.Tests
     /// <summary>Issue 7: login, home menu, side menu and web page.</summary>
     public class ShellTests
     {
-        // The entries the home menu lists, top to bottom.
+        // The entries the home menu lists, top to bottom (without 訊息列表's "N | " unread badge).
         static List<string> Entries(string screen) =>
             screen.Split('\n').Select(l => l.Trim()).Where(l => l.Contains("[item] "))
-                .Select(l => l.Substring(l.IndexOf("[item] ") + 7)).ToList();
+                .Select(l => Regex.Replace(l.Substring(l.IndexOf("[item] ") + 7), @"^\d+ \| ", "")).ToList();
 
         // The Server's menu as the home menu lists it: each entry with an icon, then its sub-entries.
         static List<string> ServerMenu(Harness h) =>
@@ -74,7 +75,7 @@ namespace lanlaLor.Tests
             using var h = Harness.Start();
             h.LogIn();
 
-            h.Phone.Do($"swipe {h.Phone.Find("[item] 訊息列表")}");
+            h.Phone.Do($"swipe {h.Phone.Find("訊息列表")}");
             var screen = h.Tap("trash_can.png");
             Assert.DoesNotContain("訊息列表", Entries(screen));
 
@@ -97,7 +98,7 @@ namespace lanlaLor.Tests
             expected.Remove("公司網站");
             expected.Insert(0, "公司網站");
 
-            screen = h.Phone.Do($"drag {h.Phone.Find("[item] 公司網站")} {h.Phone.Find("[item] 訊息列表")}");
+            screen = h.Phone.Do($"drag {h.Phone.Find("[item] 公司網站")} {h.Phone.Find("訊息列表")}");
             Assert.Equal(expected, Entries(screen));
 
             h.Restart();
@@ -120,10 +121,16 @@ namespace lanlaLor.Tests
                 Assert.Contains("[tap] " + (string)m["name"], screen);
             Assert.DoesNotContain((string)sub["name"], screen);
 
+            // The entry with sub-entries shows one open/shut image when shut and another when open.
+            var entry = ((lanlaLor.ViewModels.MDPageViewModel)Application.Current.MainPage.BindingContext).MenuLevel1.Single(m => m.Name == (string)report["name"]);
+            var shut = entry.ExpandImage;
             Assert.Contains("[tap] " + (string)sub["name"], h.Tap((string)report["name"]));
+            Assert.NotNull(shut);
+            Assert.NotEqual(shut, entry.ExpandImage);
             screen = h.Tap((string)sub["name"]);
-            Assert.Contains($"== ≡ {(string)sub["name"]} [WebPage] ==", screen);
+            Assert.Contains($"{(string)sub["name"]} [WebPage] ==", screen);
             Assert.Contains("[web] " + (string)sub["link"], screen);
+            Assert.Contains("[HomeMenuPage]", h.Phone.Do("back"));
         }
 
         [Fact]

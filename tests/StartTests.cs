@@ -8,6 +8,9 @@ namespace lanlaLor.Tests
         public void WithoutSavedLoginTheSplashLeadsToTheLoginPage()
         {
             using var h = Harness.Start();
+            // The splash shows its wait for the push handles first.
+            Assert.True(h.Phone.WaitFor("權杖中，請稍後...", 30), h.Phone.Screen());
+            Assert.Contains("[SplashPage]", h.Phone.Screen());
             Assert.True(h.Phone.WaitFor("請輸入員工編號", 30), h.Phone.Screen());
             var screen = h.Phone.Screen();
             Assert.Contains("[TestLoginPage]", screen);

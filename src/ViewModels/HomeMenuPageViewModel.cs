@@ -19,12 +19,14 @@ namespace lanlaLor.ViewModels
         private readonly INavigationService _navigationService;
         private readonly MItemManager mItemManager;
         private readonly IEventAggregator eventAggregator;
+        private readonly SystemStateManager systemStateManager;
 
-        public HomeMenuPageViewModel(INavigationService navigationService, MItemManager MItemManager, IEventAggregator eventAggregator)
+        public HomeMenuPageViewModel(INavigationService navigationService, MItemManager MItemManager, IEventAggregator eventAggregator, SystemStateManager systemStateManager)
         {
             _navigationService = navigationService;
             this.mItemManager = MItemManager;
             this.eventAggregator = eventAggregator;
+            this.systemStateManager = systemStateManager;
 
             AddMenuItemCommand = new DelegateCommand(async () =>
             {
@@ -71,6 +73,8 @@ namespace lanlaLor.ViewModels
                     await RefreshMenuItem();
                 }
             });
+
+            eventAggregator.GetEvent<UnreadMsgCountEvent>().Subscribe(ShowUnreadMsgCount);
         }
 
         #region -- Public Properties --
@@ -180,8 +184,24 @@ namespace lanlaLor.ViewModels
                 };
                 MenuItems.Add(acctItem);
             }
+
+            await systemStateManager.ReadFromFileAsync();
+            ShowUnreadMsgCount(systemStateManager.Items.UnreadMsgCount);
         }
         #endregion
+
+        /// <summary>
+        /// The entry that opens the message list shows the unread message count as its badge.
+        /// </summary>
+        void ShowUnreadMsgCount(int count)
+        {
+            var item = MenuItems.FirstOrDefault(m => m.Name == "訊息列表");
+            if (item != null)
+            {
+                item.HasBadge = count > 0;
+                item.BadgeItem = count.ToString();
+            }
+        }
 
         /// <summary>
         /// Numbers the shown entries 1, 2, ... in the order of MenuItems and saves them.

@@ -1,9 +1,11 @@
 using Prism.Commands;
+using Prism.Events;
 using Prism.Navigation;
 using PropertyChanged;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using lanlaLor.Events;
 using lanlaLor.Models;
 using XFLib.Models;
 using XFLib.Services;
@@ -21,6 +23,7 @@ namespace lanlaLor.ViewModels
 
         readonly INavigationService _navigationService;
         readonly LoginManager loginManager;
+        readonly SystemStateManager systemStateManager;
 
         public string ID { get; set; }
 
@@ -30,10 +33,11 @@ namespace lanlaLor.ViewModels
 
         public DelegateCommand<MenuLevel2> MenuLevel2SelectedCommand { get; set; }
 
-        public MDPageViewModel(INavigationService navigationService, LoginManager loginManager)
+        public MDPageViewModel(INavigationService navigationService, LoginManager loginManager, SystemStateManager systemStateManager, IEventAggregator eventAggregator)
         {
             _navigationService = navigationService;
             this.loginManager = loginManager;
+            this.systemStateManager = systemStateManager;
 
             MenuLevel1SelectedCommand = new DelegateCommand<MenuLevel1>(async (x) =>
             {
@@ -41,19 +45,37 @@ namespace lanlaLor.ViewModels
                 {
                     x.IsExpand = !x.IsExpand;
                     x.Status = x.IsExpand ? MenuLevel1Status.Expand : MenuLevel1Status.Collapse;
+                    x.ExpandImage = ExpandImage(x.Status);
                 }
                 else
                 {
                     // MenuLevel1 keeps no link; it is the login menu's entry of that name.
                     var menu = loginManager.Items.Data.menu.FirstOrDefault(m => m.Name == x.Name);
-                    await HomeMenuPageViewModel.OpenMenuItemAsync(_navigationService, "NaviPage/", x.Name, menu?.Link);
+                    await HomeMenuPageViewModel.OpenMenuItemAsync(_navigationService, "NaviPage/HomeMenuPage/", x.Name, menu?.Link);
                 }
             });
 
             MenuLevel2SelectedCommand = new DelegateCommand<MenuLevel2>(async (x) =>
             {
-                await HomeMenuPageViewModel.OpenMenuItemAsync(_navigationService, "NaviPage/", x.Name, x.Link);
+                await HomeMenuPageViewModel.OpenMenuItemAsync(_navigationService, "NaviPage/HomeMenuPage/", x.Name, x.Link);
             });
+
+            eventAggregator.GetEvent<UnreadMsgCountEvent>().Subscribe(ShowUnreadMsgCount);
+        }
+
+        static string ExpandImage(MenuLevel1Status status) => status == MenuLevel1Status.Expand ? "arrow_up.png" : "arrow_down.png";
+
+        /// <summary>
+        /// The entry that opens the message list shows the unread message count as its badge.
+        /// </summary>
+        void ShowUnreadMsgCount(int count)
+        {
+            var item = MenuLevel1.FirstOrDefault(m => m.Name == "訊息列表");
+            if (item != null)
+            {
+                item.HasBadge = count > 0;
+                item.BadgeItem = count.ToString();
+            }
         }
 
         public void OnNavigatedFrom(INavigationParameters parameters)
@@ -86,6 +108,7 @@ namespace lanlaLor.ViewModels
                     HasImage = !string.IsNullOrEmpty(menu.Icon),
                     Type = menu.Sub != null ? MenuLevel1Type.Multiple : MenuLevel1Type.Single,
                     Status = MenuLevel1Status.Collapse,
+                    ExpandImage = menu.Sub != null ? ExpandImage(MenuLevel1Status.Collapse) : null,
                     HasExpand = menu.Sub != null,
                     HasLevel2Menu = menu.Sub != null,
                 };
@@ -100,6 +123,9 @@ namespace lanlaLor.ViewModels
 
                 MenuLevel1.Add(level1);
             }
+
+            await systemStateManager.ReadFromFileAsync();
+            ShowUnreadMsgCount(systemStateManager.Items.UnreadMsgCount);
         }
 
         public void OnNavigatingTo(INavigationParameters parameters)

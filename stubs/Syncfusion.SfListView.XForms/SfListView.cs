@@ -260,6 +260,15 @@ namespace Syncfusion.ListView.XForms
         void Refresh()
         {
             swipeView = null;
+            // Old rows are unbound, so they no longer follow (and answer) their items.
+            foreach (var old in itemsLayout.Children.OfType<StackLayout>())
+            {
+                old.BindingContext = null;
+                foreach (var view in old.Children)
+                {
+                    view.BindingContext = null;
+                }
+            }
             itemsLayout.Children.Clear();
             if (ItemsSource == null || ItemTemplate == null)
             {
