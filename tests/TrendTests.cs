@@ -12,43 +12,30 @@ namespace lanlaLor.Tests
     {
         // Job 1: a DorleDor tag's recorded values of the last 7 hours, then of a picked start and end.
         [Fact]
-        public void TagTrendPlotsLastSevenHoursThenPickedRange()
+        public void TagTrendPlotsLastSevenHoursThenPickedRange() =>
+            PlotsLastSevenHoursThenPickedRange("仁武台麗朗廠", "原物料存量", "RM-AN-LI-601.PV", "[TagTrendPage]");
+
+        // Job 2: the same for a tag of a JWNaOH list, on JWNaOHTrendPage.
+        [Fact]
+        public void JWNaOHTrendPlotsLastSevenHoursThenPickedRange() =>
+            PlotsLastSevenHoursThenPickedRange("仁武鹼廠", "片鹼加熱爐", "NAOH-FB-TI-701.PV", "[JWNaOHTrendPage]");
+
+        static void PlotsLastSevenHoursThenPickedRange(string plant, string list, string tag, string page)
         {
             using var h = Harness.Start();
             h.LogIn();
-            h.Tap("仁武台麗朗廠");
-            h.Tap("原物料存量");
-            var screen = h.Tap("RM-AN-LI-601.PV");
-            Assert.Contains("[TagTrendPage]", screen);
-            Assert.Contains("[chart] RM-AN-LI-601.PV", screen);
-            var values = Recorded(h, "RM-AN-LI-601.PV");
+            h.Tap(plant);
+            h.Tap(list);
+            var screen = h.Tap(tag);
+            Assert.Contains(page, screen);
+            Assert.Contains("[chart] " + tag, screen);
+            var values = Recorded(h, tag);
             var lastSeven = values.Where(v => v.HoursAgo <= 7).ToList();
             AssertSeries(screen, lastSeven.Count, lastSeven.Last());
 
             PickRangeAndLoad(h);
 
             // The picked values are added to the plotted ones.
-            var picked = values.Where(v => v.HoursAgo > 3.5 && v.HoursAgo <= 10.5).ToList();
-            AssertSeries(h.Phone.Screen(), lastSeven.Count + picked.Count, picked.Last());
-        }
-
-        // Job 2: the same for a tag of a JWNaOH list, on JWNaOHTrendPage.
-        [Fact]
-        public void JWNaOHTrendPlotsLastSevenHoursThenPickedRange()
-        {
-            using var h = Harness.Start();
-            h.LogIn();
-            h.Tap("仁武鹼廠");
-            h.Tap("片鹼加熱爐");
-            var screen = h.Tap("NAOH-FB-TI-701.PV");
-            Assert.Contains("[JWNaOHTrendPage]", screen);
-            Assert.Contains("[chart] NAOH-FB-TI-701.PV", screen);
-            var values = Recorded(h, "NAOH-FB-TI-701.PV");
-            var lastSeven = values.Where(v => v.HoursAgo <= 7).ToList();
-            AssertSeries(screen, lastSeven.Count, lastSeven.Last());
-
-            PickRangeAndLoad(h);
-
             var picked = values.Where(v => v.HoursAgo > 3.5 && v.HoursAgo <= 10.5).ToList();
             AssertSeries(h.Phone.Screen(), lastSeven.Count + picked.Count, picked.Last());
         }
