@@ -59,12 +59,13 @@ namespace lanlaLor.ViewModels
         public async void OnNavigatedTo(INavigationParameters parameters)
         {
             // GetValue gives null when the key is absent.
-            alertMessageSettingPara = parameters.GetValue<AlertMessageSettingPara>("AlertMessageSettingPara");
+            AlertMessageSettingPara received = parameters.GetValue<AlertMessageSettingPara>("AlertMessageSettingPara");
 
             // Without a parameter the fields keep their defaults, an empty keyword and
             // DateTime.MinValue dates.
-            if (alertMessageSettingPara != null )
+            if (received != null )
             {
+                alertMessageSettingPara = received;
                 SearchKeyword = alertMessageSettingPara.Keyword;
                 BeginDate = alertMessageSettingPara.BeginDate;
                 CompletionDate = alertMessageSettingPara.EndDate;
