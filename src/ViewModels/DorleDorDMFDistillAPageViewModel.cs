@@ -246,9 +246,15 @@ namespace lanlaLor.ViewModels
                 if (!Data.Any())
                 {
                     // IsRunning1 is on only while the first load runs, and IsRunning2 is switched
-                    // on when it ends. The refresh path leaves both unchanged.
+                    // on when it ends. The refresh path leaves both unchanged. A first load that is
+                    // still running is not started again.
+                    if (IsRunning1)
+                    {
+                        return;
+                    }
                     IsRunning1 = true;
                     IsRunning2 = false;
+                    Data2.Clear();
 
                     // One client per pass, disposed at the end, so the header set on it does not
                     // carry over to the next pass.
@@ -265,6 +271,7 @@ namespace lanlaLor.ViewModels
                         //藉由aiJsonDataCollection逐一取得各tag的結果
                         for (int i = 0; i < aiJsonDataCollection.Count; i++)
                         {
+                            int rowsBefore = Data2.Count;
                             // Only HttpRequestException is caught here, as thrown by
                             // EnsureSuccessStatusCode on a non-success status or by a failed send.
                             // That tag is skipped and the loop goes on. A JSON parse error, a
@@ -313,7 +320,7 @@ namespace lanlaLor.ViewModels
                                     string resultTagName = Convert.ToString(Obj123["Value"]["Name"].Value<JValue>());
                                     // Each state name listed below writes that name as Value, with
                                     // the same timestamp handling. A name not in the list adds no
-                                    // row, which leaves Data2 shorter than aiJsonDataCollection.
+                                    // row of its own; the tag then gets a row with its name only.
                                     if (resultTagName == "Bad")
                                     {
                                         //數值若是Bad則取出Bad
@@ -437,6 +444,10 @@ namespace lanlaLor.ViewModels
                             {
 
                             }
+                            if (Data2.Count == rowsBefore)
+                            {
+                                Data2.Add(new LinkValue3 { Name = Convert.ToString(aiJsonDataCollection[i].tag) });
+                            }
                         }
 
                         // Data is built once, here, as a sorted copy; later refreshes only update
@@ -485,9 +496,8 @@ namespace lanlaLor.ViewModels
                                     Jarr41 = Convert.ToDouble(Obj12["Value"].Value<JValue>());
                                     Jarr42 = Convert.ToString(Obj12["Timestamp"].Value<JValue>());
 
-                                    // Data2[i] is taken to be the row for aiJsonDataCollection[i].
-                                    // That pairing holds only when the first load added exactly
-                                    // one row per tag, in tag-list order. Only Value and TimeStamp
+                                    // Data2[i] is the row for aiJsonDataCollection[i], as the first
+                                    // load adds one row per tag, in tag-list order. Only Value and TimeStamp
                                     // are refreshed; Name, Descriptor and WebID keep their
                                     // first-load values.
                                     Data2[i].Value = Jarr41.ToString("0.00");
@@ -644,8 +654,7 @@ namespace lanlaLor.ViewModels
                     // the copy below.
                     Data3 = new ObservableCollection<LinkValue3>(Data2.OrderBy(item => item.Name));
 
-                    // Data and Data3 must each hold at least aiJsonDataCollection.Count rows for
-                    // this loop.
+                    // Data and Data3 each hold aiJsonDataCollection.Count rows, one per tag.
                     for (int i = 0; i < aiJsonDataCollection.Count; i++)
                     {
                         // Rows are matched by position. Data and Data3 are both Data2 sorted by
@@ -660,6 +669,7 @@ namespace lanlaLor.ViewModels
             }
             catch (Exception)
             {
+                IsRunning1 = false;
                 throw;
             }
 
