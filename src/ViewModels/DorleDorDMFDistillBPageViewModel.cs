@@ -63,6 +63,8 @@ namespace lanlaLor.ViewModels
 
         private StoppableTimer timerScheduled { get; set; }
 
+        private bool isRefreshing;
+
         /// <summary>
         /// DorleDorDMFDistillBPage ViewModel constructor
         /// </summary>
@@ -122,13 +124,15 @@ namespace lanlaLor.ViewModels
         /// <returns></returns>
         private async Task RefreshDataAsync()
         {
-
+            if (isRefreshing) return;
+            isRefreshing = true;
             try
             {
                 if (!Data.Any())
                 {
                     IsRunning1 = true;
                     IsRunning2 = false;
+                    Data2.Clear();
                     using (var client = new HttpClient())
                     {
                         var urlAI = "https://web.plant.example/appapi/api/RTPMSTag/GetAllDorleDorDMFDistillBAITags";
@@ -146,6 +150,7 @@ namespace lanlaLor.ViewModels
 
                         for (int i = 0; i < aiJsonDataCollection.Count + diJsonDataCollection.Count; i++)
                         {
+                            PadMissingRows(i);
                             if (i < aiJsonDataCollection.Count)
                             {
                                 try
@@ -367,6 +372,7 @@ namespace lanlaLor.ViewModels
                                     }
                                 }
                                 catch (HttpRequestException httpEx) { }
+                                catch (Exception ex) { }
                                 continue;
                             }
                             try {
@@ -400,6 +406,7 @@ namespace lanlaLor.ViewModels
                             catch (HttpRequestException httpEx) { }
                             catch (Exception ex) { }
                         }
+                        PadMissingRows(aiJsonDataCollection.Count + diJsonDataCollection.Count);
                         Data = new ObservableCollection<LinkValue3>(Data2.OrderBy(item => item.Name));
 
                     }
@@ -575,11 +582,25 @@ namespace lanlaLor.ViewModels
             {
                 throw;
             }
+            finally
+            {
+                isRefreshing = false;
+            }
 
         }
 
         public void OnNavigatingTo(INavigationParameters parameters)
         {
+        }
+
+        private void PadMissingRows(int count)
+        {
+            while (Data2.Count < count)
+            {
+                int k = Data2.Count;
+                var tag = k < aiJsonDataCollection.Count ? aiJsonDataCollection[k] : diJsonDataCollection[k - aiJsonDataCollection.Count];
+                Data2.Add(new LinkValue3 { Name = Convert.ToString(tag.tag) });
+            }
         }
     }
 }
