@@ -105,8 +105,14 @@ namespace lanlaLor.ViewModels
             {
                 if (!Data.Any())
                 {
+                    // A first load that is still running is not started again.
+                    if (IsRunning1)
+                    {
+                        return;
+                    }
                     IsRunning1 = true;
                     IsRunning2 = false;
+                    Data2.Clear();
                     using (var client = new HttpClient())
                     {
                         var uri = "https://web.plantops.example/appapi/api/RTPMSTag/GetAllDorleDorDMSOPolyAITags";
@@ -339,10 +345,23 @@ namespace lanlaLor.ViewModels
                                             WebID = Obj11["WebId"].ToString(),
                                         });
                                     }
+                                    else
+                                    {
+                                        Data2.Add(new LinkValue3
+                                        {
+                                            Descriptor = Obj11["Descriptor"].ToString(),
+                                            Name = Obj11["Name"].ToString(),
+                                            WebID = Obj11["WebId"].ToString(),
+                                        });
+                                    }
                                 }
                             }
                             catch(HttpRequestException)
                             {
+                                Data2.Add(new LinkValue3
+                                {
+                                    Name = Convert.ToString(aiJsonDataCollection[i0].tag),
+                                });
                             }
                             #endregion
                         }
@@ -501,6 +520,7 @@ namespace lanlaLor.ViewModels
 
             catch (Exception)
             {
+                IsRunning1 = false;
                 throw;
             }
         }
