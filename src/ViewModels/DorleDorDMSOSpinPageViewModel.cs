@@ -38,8 +38,8 @@ namespace lanlaLor.ViewModels
         /// </summary>
         public ObservableCollection<LinkValue3> Data { get; set; } = new ObservableCollection<LinkValue3>();
         /// <summary>
-        /// Readings in the same order as aiJsonDataCollection. The update pass writes Data2[i] for
-        /// tag i, so this order must not change between passes.
+        /// Readings in the same order as aiJsonDataCollection, skipping tags that produced no row.
+        /// The update pass finds each tag's row by WebID, in this order.
         /// </summary>
         public ObservableCollection<LinkValue3> Data2 { get; set; } = new ObservableCollection<LinkValue3>();
         /// <summary>
@@ -73,7 +73,7 @@ namespace lanlaLor.ViewModels
         public double Zero { set; get; }
         public double Span { set; get; }
         /// <summary>
-        /// The tag list from the first load. Its order defines the index i used by both passes.
+        /// The tag list from the first load. Its order defines the order of rows in Data2.
         /// </summary>
         public List<PITag> aiJsonDataCollection { get; set; }
         public int CurrentTasks { get; set; }
@@ -147,8 +147,13 @@ namespace lanlaLor.ViewModels
                 if (!Data.Any() == true)
                 {
                     #region ITC_JW_Dro(G-1000 D)_分液槽壓力AI_Spin1、按順序讀取Data2
+                    if (IsRunning1)
+                    {
+                        return;
+                    }
                     IsRunning1 = true;
                     IsRunning2 = false;
+                    Data2.Clear();
                     //讀取aiTags資料
                     using (HttpClient client = new HttpClient())
                     {
@@ -203,9 +208,9 @@ namespace lanlaLor.ViewModels
                                 }
                                 else
                                 {
-                                    // Only the status names listed below produce a row. Any other
-                                    // name adds nothing for this tag on the first load and leaves
-                                    // the previous value in place on later updates.
+                                    // The status names listed below produce a row with that name.
+                                    // Any other name produces a row showing that name on the first
+                                    // load and leaves the previous value in place on later updates.
                                     Newtonsoft.Json.Linq.JObject Name = aiObj;
                                     if (Convert.ToString(Name["Value"]["Name"].Value<Newtonsoft.Json.Linq.JValue>()) == "Bad")
                                     {
@@ -282,6 +287,11 @@ namespace lanlaLor.ViewModels
                                         Jarr12 = Convert.ToString(aiObj["Timestamp"].Value<Newtonsoft.Json.Linq.JValue>());
                                         Data2.Add(new LinkValue3() { Value = "No Result", TimeStamp = Convert.ToDateTime(DateTime.Parse(Jarr12).ToString("yyyy/MM/dd HH:mm:ss")).AddHours(8).ToString("yyyy/MM/dd HH:mm:ss"), Descriptor = Obj11["Descriptor"].ToString(), Name = Obj11["Name"].ToString(), WebID = Obj11["WebId"].ToString() });
                                     }
+                                    else
+                                    {
+                                        Jarr12 = Convert.ToString(aiObj["Timestamp"].Value<Newtonsoft.Json.Linq.JValue>());
+                                        Data2.Add(new LinkValue3() { Value = Convert.ToString(Name["Value"]["Name"].Value<Newtonsoft.Json.Linq.JValue>()), TimeStamp = Convert.ToDateTime(DateTime.Parse(Jarr12).ToString("yyyy/MM/dd HH:mm:ss")).AddHours(8).ToString("yyyy/MM/dd HH:mm:ss"), Descriptor = Obj11["Descriptor"].ToString(), Name = Obj11["Name"].ToString(), WebID = Obj11["WebId"].ToString() });
+                                    }
                                 }
                             }
                             catch (HttpRequestException)
@@ -292,7 +302,8 @@ namespace lanlaLor.ViewModels
                         // gets the whole sorted list at once rather than row by row.
                         Data = new ObservableCollection<LinkValue3>(Data2.OrderBy(item => item.Name));
                     }
-                    // These flags are not reached if an exception leaves the try block.
+                    // If an exception leaves the try block, the catch below clears IsRunning1 and
+                    // IsRunning2 stays false.
                     IsRunning1 = false;
                     IsRunning2 = true;
                     #endregion
@@ -306,17 +317,26 @@ namespace lanlaLor.ViewModels
                     using (HttpClient client = new HttpClient())
                     {
                         //讀取各標籤數值
-                        for (int i = 0; i < aiJsonDataCollection.Count; i++)
+                        int next = 0;
+                        for (int t = 0; t < aiJsonDataCollection.Count; t++)
                         {
                             try
                             {
                                 // Same two-step lookup as the first load: the point URL, then its
                                 // Links.Value URL.
-                                string url = "https://pivision.plantapi.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
+                                string url = "https://pivision.plantapi.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[t].server + "\\" + aiJsonDataCollection[t].tag;
                                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");
                                 HttpResponseMessage response = await client.GetAsync(url);
                                 response.EnsureSuccessStatusCode();
-                                var aiValue = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync())["Links"]["Value"].ToString();
+                                Newtonsoft.Json.Linq.JObject point = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+                                var aiValue = point["Links"]["Value"].ToString();
+                                string webId = point["WebId"].ToString();
+                                int i = Data2.ToList().FindIndex(next, item => item.WebID == webId);
+                                if (i < 0)
+                                {
+                                    continue;
+                                }
+                                next = i + 1;
                                 HttpResponseMessage aiRresponse = await client.GetAsync(aiValue);
                                 aiRresponse.EnsureSuccessStatusCode();
                                 Newtonsoft.Json.Linq.JObject Obj = Newtonsoft.Json.Linq.JObject.Parse(await aiRresponse.Content.ReadAsStringAsync());
@@ -326,8 +346,8 @@ namespace lanlaLor.ViewModels
                                 {
                                     Jarr41 = Convert.ToDouble(Obj["Value"].Value<Newtonsoft.Json.Linq.JValue>());
                                     Jarr42 = Convert.ToString(Obj["Timestamp"].Value<Newtonsoft.Json.Linq.JValue>());
-                                    // Writes by index i. This relies on Data2[i] being the row
-                                    // built for aiJsonDataCollection[i] during the first load.
+                                    // Writes by index i, the next Data2 row whose WebID matches
+                                    // this tag's point.
                                     Data2[i].Value = Jarr41.ToString("0.00");
                                     Data2[i].TimeStamp = Convert.ToDateTime(DateTime.Parse(Jarr42).ToString("yyyy/MM/dd HH:mm:ss")).AddHours(8).ToString("yyyy/MM/dd HH:mm:ss");
                                 }
@@ -437,9 +457,9 @@ namespace lanlaLor.ViewModels
                         Data3 = new ObservableCollection<LinkValue3>(Data2.OrderBy(item => item.Name));
                         // Copies the values into the existing Data items rather than replacing
                         // Data, so the rows and selection on the page stay in place. This loop
-                        // relies on Data and Data3 each holding one entry per tag in
-                        // aiJsonDataCollection.
-                        for (int i = 0; i < aiJsonDataCollection.Count; i++)
+                        // relies on Data and Data3 each holding one entry per row of
+                        // Data2.
+                        for (int i = 0; i < Data.Count; i++)
                         {
                             Data[i].Value = Data3[i].Value;
                             Data[i].TimeStamp = Data3[i].TimeStamp;
@@ -452,6 +472,7 @@ namespace lanlaLor.ViewModels
             {
                 // Rethrown unchanged. Callers that do not await only see the exception on the
                 // returned Task.
+                IsRunning1 = false;
                 throw;
             }
 
