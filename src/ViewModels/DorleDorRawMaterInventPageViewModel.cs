@@ -372,6 +372,9 @@ namespace lanlaLor.ViewModels
         // and timestamps in place.
         if (!Data.Any())
         {
+          if (IsRunning1)
+            return;
+          Data2.Clear();
           IsRunning1 = true;
           IsRunning2 = false;
           using (HttpClient client = new HttpClient())
@@ -386,6 +389,7 @@ namespace lanlaLor.ViewModels
             aiJsonDataCollection = JsonConvert.DeserializeObject<List<PITag>>(json_text);
             for (int i = 0; i < aiJsonDataCollection.Count; i++)
             {
+              int countBefore = Data2.Count;
               try
               {
                 // The lookup path is built from the server and tag of each entry in the tag list.
@@ -624,6 +628,8 @@ namespace lanlaLor.ViewModels
               {
 
               }
+              if (Data2.Count == countBefore)
+                Data2.Add(new LinkValue3 { Name = Convert.ToString(aiJsonDataCollection[i].tag) });
             }
           }
           // The list is sorted by Name for display. Data is replaced only here, once per full
@@ -669,8 +675,8 @@ namespace lanlaLor.ViewModels
                   Jarr41 = Convert.ToDouble(Obj2["Value"].Value<JValue>());
                   Jarr42 = Convert.ToString(Obj2["Timestamp"].Value<JValue>());
                   // The refresh writes by position and relies on Data2[i] being the entry built
-                  // for aiJsonDataCollection[i] on the first load. A tag that was skipped then
-                  // shifts every later index.
+                  // for aiJsonDataCollection[i] on the first load. Every tag gets an entry then,
+                  // so the indexes stay aligned.
                   Data2[i].Value = Jarr41.ToString("0.00");
                   Data2[i].TimeStamp = DateTime.Parse(Jarr42).AddHours(8).ToString("yyyy/MM/dd HH:mm:ss");
                 }
@@ -790,9 +796,8 @@ namespace lanlaLor.ViewModels
           // first load, so Data[i] and Data3[i] refer to the same tag and values can be copied
           // across by position without replacing the bound Data collection.
           Data3 = new System.Collections.ObjectModel.ObservableCollection<LinkValue3>(Data2.OrderBy(item => item.Name).ToList());
-          // The loop runs over the tag count. Data and Data3 must hold at least that many entries,
-          // which holds only when every tag produced an entry on the first load and on this pass.
-          for (int i = 0; i < aiJsonDataCollection.Count; i++)
+          // The loop runs over the entries in Data, and Data3 holds the same number of entries.
+          for (int i = 0; i < Data.Count; i++)
           {
             Data[i].Value = Data3[i].Value;
             Data[i].TimeStamp = Data3[i].TimeStamp;
@@ -801,6 +806,7 @@ namespace lanlaLor.ViewModels
       }
       catch (System.Exception)
       {
+        IsRunning1 = false;
         // Rethrowing passes the failure to the Task returned by this method. The callers in this
         // class do not await that Task.
         throw;
