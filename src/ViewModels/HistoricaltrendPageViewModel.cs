@@ -603,7 +603,7 @@ namespace lanlaLor.ViewModels
                         PIInterpolatedDataDigitalManager = new XFLib.Services.PIInterpolatedDataDigitalManager();
                         PIInterpolatedDataDigitalManager.ParseLink(PITagManager.Items.Links.InterpolatedData);
 
-                        await PIInterpolatedDataDigitalManager.GetAsync(new PIInterpolatedDataQueryString()
+                        ManagerResult mr3 = await PIInterpolatedDataDigitalManager.GetAsync(new PIInterpolatedDataQueryString()
                         {
                             starttime = HistoricaltrendQuery.QueryDatetimeBegin.AddHours(-8).ToString("yyyy-MM-dd HH:mm:ssZ"),
                             endtime = HistoricaltrendQuery.QueryDatetimeEnd.AddHours(-8).ToString("yyyy-MM-dd HH:mm:ssZ"),
@@ -611,6 +611,11 @@ namespace lanlaLor.ViewModels
                             // tz 無效參數不加入
                         });
 
+                        if (!mr3.Success)
+                        {
+                            await this.dialogService.DisplayAlertAsync("警告 發生錯誤", mr3.Message, "確定");
+                            return;
+                        }
                         // Any slot number above 5 matches no branch here, so nothing is drawn for
                         // it.
                         RefreshDigitalPIInterpolatedData(PIInterpolatedDataDigitalManager.Items, NodeNumber);
