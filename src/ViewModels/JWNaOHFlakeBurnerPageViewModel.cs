@@ -51,6 +51,7 @@ namespace lanlaLor.ViewModels
         public int CurrentTasks { get; set; }
         public string Error { get; set; }
         StoppableTimer timerScheduled { get; set; }
+        bool refreshing;
         public LinkValue SelectedItem { get; set; }
 
         public JWNaOHFlakeBurnerPageViewModel(INavigationService navigationService)
@@ -107,6 +108,8 @@ namespace lanlaLor.ViewModels
         /// </summary>
         private async Task RefreshDataAsync()
         {
+            if (refreshing) return;
+            refreshing = true;
             try
             {
                 // An empty Data is what marks the first visit. This branch fetches the tag lists
@@ -117,6 +120,7 @@ namespace lanlaLor.ViewModels
                 {
                     IsRunning1 = true;
                     IsRunning2 = false;
+                    Data2.Clear();
                     HttpClientHandler customHandler = new HttpClientHandler();
                     using (var client = new HttpClient(customHandler))
                     {
@@ -139,11 +143,12 @@ namespace lanlaLor.ViewModels
                         // tags, i runs 0 to 7, and i = 6 reads DI entry 1.
                         for (int i = 0; i < aiJsonDataCollection.Count + diJsonDataCollection.Count; i++)
                         {
+                            int countBefore = Data2.Count;
                             if (i < aiJsonDataCollection.Count)
                             {
 
                                 // Only HttpRequestException is caught for AI tags. A failed
-                                // request leaves this tag out and the loop goes on. A JSON or
+                                // request adds no row here and the loop goes on. A JSON or
                                 // conversion error ends the whole refresh through the outer catch.
                                 try
                                 {
@@ -288,7 +293,7 @@ namespace lanlaLor.ViewModels
                                 // Error. In both cases the loop continues with the next tag.
                                 try
                                 {
-                                    string webValue = "https://historian.plant-monitor.example/piwebapi/points?path=\\ " + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
+                                    string webValue = "https://historian.plant-monitor.example/piwebapi/points?path=\\\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
                                     client.DefaultRequestHeaders.Authorization =
     new AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");
                                     using HttpResponseMessage WebValueResponse = await client.GetAsync(webValue);
@@ -316,7 +321,13 @@ namespace lanlaLor.ViewModels
                                     Error = e.Message.ToString();
                                 }
                             }
-
+                            // A tag that added no row gets one with its name only, so that the
+                            // rows keep the tag order.
+                            if (Data2.Count == countBefore)
+                            {
+                                PITag tag = i < aiJsonDataCollection.Count ? aiJsonDataCollection[i] : diJsonDataCollection[i - aiJsonDataCollection.Count];
+                                Data2.Add(new LinkValue { Name = Convert.ToString(tag.tag) });
+                            }
                         }
                         // Data2 stays in fetch order so later refreshes can index it by tag
                         // position, and Data gets a separate copy sorted by Name for display. A
@@ -353,7 +364,7 @@ namespace lanlaLor.ViewModels
                                 // outer catch.
                                 try
                                 {
-                                    string valueweb = "https://historian.plant-monitor.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
+                                    string valueweb = "https://historian.plant-monitor.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
                                     client.DefaultRequestHeaders.Authorization =
     new AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");
                                     using HttpResponseMessage Webresponse = await client.GetAsync(valueweb);
@@ -379,8 +390,7 @@ namespace lanlaLor.ViewModels
                                         // Data2 is addressed with the same index as the combined
                                         // tag list, AI tags first and then DI tags. This relies on
                                         // the first load having added exactly one entry per tag in
-                                        // that order. A tag left out then would shift every later
-                                        // index onto the wrong row.
+                                        // that order.
                                         Data2[i].Value = Jarr41.ToString("0.00");
                                         Data2[i].TimeStamp = Convert.ToDateTime(DateTime.Parse(Jarr42).ToString("yyyy/MM/dd HH:mm:ss")).AddHours(8).ToString("yyyy/MM/dd HH:mm:ss");
                                     }
@@ -499,7 +509,7 @@ namespace lanlaLor.ViewModels
                                 // catch.
                                 try
                                 {
-                                    string webValue = "https://historian.plant-monitor.example/piwebapi/points?path=\\ " + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
+                                    string webValue = "https://historian.plant-monitor.example/piwebapi/points?path=\\\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
                                     client.DefaultRequestHeaders.Authorization =
     new AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");
                                     using HttpResponseMessage WebValueResponse = await client.GetAsync(webValue);
@@ -548,6 +558,10 @@ namespace lanlaLor.ViewModels
                 // Task. The callers in this class start the refresh without awaiting it.
                 Error = e.Message.ToString();
                 throw;
+            }
+            finally
+            {
+                refreshing = false;
             }
         }
         public void OnNavigatingTo(INavigationParameters parameters)
