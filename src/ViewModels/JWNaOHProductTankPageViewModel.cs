@@ -158,9 +158,15 @@ namespace lanlaLor.ViewModels
                 if (!Data.Any())
                 {
                     // IsRunning1 is on during the first load, and IsRunning2 comes on once the
-                    // list is built. Refreshes leave both unchanged.
+                    // list is built. Refreshes leave both unchanged. A first load that is still
+                    // running is not started again.
+                    if (IsRunning1)
+                    {
+                        return;
+                    }
                     IsRunning1 = true;
                     IsRunning2 = false;
+                    Data2.Clear();
                     using (var httpClient = new HttpClient())
                     {
                         var tagUri = "https://web.plant-data.example/appapi/api/RTPMSTag/GetAllJWNaOHProductTankAITags";
@@ -176,9 +182,10 @@ namespace lanlaLor.ViewModels
 
                         for (int i = 0; i < aiJsonDataCollection.Count; i++)
                         {
+                            int countBefore = Data2.Count;
                             // Only HttpRequestException is caught per tag, and
                             // EnsureSuccessStatusCode raises it on a non-success status. That tag
-                            // is skipped and the loop goes on. A parse error or a missing JSON key
+                            // then gets a row with its name only, and the loop goes on. A parse error or a missing JSON key
                             // ends the whole refresh instead.
                             try
                             {
@@ -311,6 +318,10 @@ namespace lanlaLor.ViewModels
                             {
                             }
 
+                            if (Data2.Count == countBefore)
+                            {
+                                Data2.Add(new LinkValue { Name = Convert.ToString(aiJsonDataCollection[i].tag) });
+                            }
                         }
 
                         // Data is replaced with a name-sorted copy of Data2. Refreshes rely on
@@ -486,6 +497,7 @@ namespace lanlaLor.ViewModels
             }
             catch (Exception)
             {
+                IsRunning1 = false;
                 throw;
             }
 
