@@ -102,8 +102,8 @@ namespace lanlaLor.ViewModels
         public List<Item> JsonDataCollection { get; set; }
 
         /// <summary>
-        /// Both fetch methods append to this collection. Minimum and Maximum are computed over
-        /// everything it holds.
+        /// The opening load appends to this collection, and the picked-range load replaces its
+        /// contents. Minimum and Maximum are computed over everything it holds.
         /// </summary>
         private ObservableCollection<LinkValue2> data;
 
@@ -707,6 +707,7 @@ namespace lanlaLor.ViewModels
 
                     JsonDataCollection = JsonConvert.DeserializeObject<List<Item>>(Jarr1);
 
+                    Data.Clear();
                     // Unlike the opening load, an empty result adds no placeholder point.
                     for (int i = 0; i < JsonDataCollection.Count; i++)
                     {
@@ -746,16 +747,19 @@ namespace lanlaLor.ViewModels
                 }
             }
 
-            // Same axis calculation as the opening load, but without the empty-array guard.
+            // Same axis calculation as the opening load.
             double[] arr = new double[Data.Count];
             for (int i = 0; i < Data.Count; i++)
             {
 
                 arr[i] = Data[i].Value;
             }
-            // Minimum and Maximum span every point in Data, old and new.
-            Minimum = arr.Min();
-            Maximum = arr.Max();
+            // Minimum and Maximum span every point in Data.
+            if (arr.Length > 0)
+            {
+                Minimum = arr.Min();
+                Maximum = arr.Max();
+            }
             StripLineStart = -3000000.0;
             StripLineEnd = 3000000.0;
             IsRunning2 = true;
