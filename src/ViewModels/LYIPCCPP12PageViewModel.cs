@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using lanlaLor.Models;
 using XFLib.Services;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -104,7 +105,7 @@ namespace lanlaLor.ViewModels
         /// </summary>
         public void OnNavigatedTo(INavigationParameters parameters)
         {
-            setAsyncData();
+            setAsyncData().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             if (timerScheduled == null)
             {
@@ -452,7 +453,7 @@ namespace lanlaLor.ViewModels
 
                 double result0;
                 // Here the count is read from Value.Name, where the reading is read from Value.
-                if (Double.TryParse(value2["Value"]["Name"].ToString(), out result0))
+                if (value2["Value"] is JObject && Double.TryParse(value2["Value"]["Name"].ToString(), out result0))
                 {
                     strReturn = value2["Value"]["Name"].ToString();
                 }
