@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;//ObservableCollection
+using System.Linq;
 using Newtonsoft;
 using Newtonsoft.Json;
 using XFLib.Services;
@@ -13,6 +14,7 @@ using System.ComponentModel;
 using lanlaLor.Models;
 using Newtonsoft.Json.Linq;
 using Prism.Commands;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -39,13 +41,13 @@ namespace lanlaLor.ViewModels
             {
                 IsPage1Running = true;
                 IsPage2Running = false;
-                setAsyncData1();
+                setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             }));
             Page2OpenTapCommand = new DelegateCommand((() =>
             {
                 IsPage1Running = false;
                 IsPage2Running = true;
-                setAsyncData2();
+                setAsyncData2().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             }));
         }
 
@@ -357,7 +359,7 @@ namespace lanlaLor.ViewModels
         {
             // Every arrival on the page loads the page-1 group, whichever page flag is currently
             // set.
-            setAsyncData1();//定時更新數據
+            setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });//定時更新數據
             // The timer is created only once per view model. Later arrivals on the page reuse it
             // rather than stacking a second 30-second loop.
             if (timerScheduled == null)
@@ -430,7 +432,7 @@ namespace lanlaLor.ViewModels
 
             // Each request is awaited in turn, values first and then counts. Page 1 makes 12
             // lookups of two requests each, 24 in all. If any request throws, the remaining
-            // assignments are skipped and IsRunning1 stays true.
+            // assignments are skipped and the caller's OnFailure step resets the busy flags.
             LYIPCCPP13301HCLValue = await getAsyncValueData(LYIPCCPP13301HCLPE2Tag) + " ppm";
             LYIPCCPP13302CL2Value = await getAsyncValueData(LYIPCCPP13302CL2PE2Tag) + " ppm";
             LYIPCCPP13303CL2Value = await getAsyncValueData(LYIPCCPP13303CL2PE2Tag) + " ppm";
@@ -661,16 +663,22 @@ namespace lanlaLor.ViewModels
                     else if (Convert.ToString(oJsonObject2["Value"]["Name"]) == "Pt Created")
                     {
                         // Only the "Pt Created" and "Not Connect" states also append a LinkValue4
-                        // carrying the point's WebId. Every refresh that sees one of these states
-                        // adds another entry, and nothing in this class removes them.
+                        // carrying the point's WebId. An entry is added only once per point and
+                        // state, and nothing in this class removes them.
                         Jarr2 = Convert.ToString(oJsonObject2["Timestamp"]);
-                        valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = oJsonObject1["WebId"].ToString() });
+                        if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == oJsonObject1["WebId"].ToString()))
+                        {
+                            valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = oJsonObject1["WebId"].ToString() });
+                        }
                         value = "Pt Created";
                     }
                     else if (Convert.ToString(oJsonObject2["Value"]["Name"]) == "Not Connect")
                     {
                         Jarr2 = Convert.ToString(oJsonObject2["Timestamp"]);
-                        valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = oJsonObject1["WebId"].ToString() });
+                        if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == oJsonObject1["WebId"].ToString()))
+                        {
+                            valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = oJsonObject1["WebId"].ToString() });
+                        }
                         value = "Not Connect";
                     }
                     else if (Convert.ToString(oJsonObject2["Value"]["Name"]) == "Arc Off-line")
@@ -728,7 +736,7 @@ namespace lanlaLor.ViewModels
 
                 // Each count lookup builds its own client, and the same client is used for both
                 // requests of that lookup.
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 string url = string.Format("https://pivision.example/piwebapi/points?path=\\\\{0}\\{1}", valueServer, valueName);
                 client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");
 
