@@ -15,6 +15,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using lanlaLor.Models;
 using XFLib.Services;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -95,13 +96,13 @@ namespace lanlaLor.ViewModels
                 // returns before any value arrives.
                 IsPage1Running = true;
                 IsPage2Running = false;
-                setAsyncData1();
+                setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
             Page2OpenTapCommand = new DelegateCommand(() =>
             {
                 IsPage1Running = false;
                 IsPage2Running = true;
-                setAsyncData2();
+                setAsyncData2().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
 
         }
@@ -117,7 +118,7 @@ namespace lanlaLor.ViewModels
         public void OnNavigatedTo(INavigationParameters parameters)
         {
             // Leaving and returning always reloads tab 1, whichever tab was shown before.
-            setAsyncData1();
+            setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             // The timer is created only once per view model. Later arrivals stop and restart the
             // same instance instead of adding a second one.
             if (timerScheduled == null)
