@@ -15,6 +15,7 @@ using lanlaLor.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using XFLib.Services;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -660,14 +661,14 @@ namespace lanlaLor.ViewModels
                 IsPage1Running = true;
                 IsPage2Running = false;
                 IsPage3Running = false;
-                setAsyncData1();
+                setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
             this.Page2OpenTapCommand = new DelegateCommand(() =>
             {
                 IsPage1Running = false;
                 IsPage2Running = true;
                 IsPage3Running = false;
-                setAsyncData2();
+                setAsyncData2().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
 
             this.Page3OpenTapCommand = new DelegateCommand(() =>
@@ -675,7 +676,7 @@ namespace lanlaLor.ViewModels
                 IsPage1Running = false;
                 IsPage2Running = false;
                 IsPage3Running = true;
-                setAsyncData3();
+                setAsyncData3().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
         }
         public void OnNavigatedFrom(INavigationParameters parameters)
@@ -688,7 +689,7 @@ namespace lanlaLor.ViewModels
         {
             // Page one data is loaded on every arrival whatever tab flag is set. The timer ticks
             // then follow the flags.
-            setAsyncData1();
+            setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             if (timerScheduled == null)
             {
@@ -1135,7 +1136,7 @@ namespace lanlaLor.ViewModels
                 ex.ToString();
                 // Failures are rethrown rather than turned into text. In the page loaders this
                 // stops at the failing await: later properties keep their old text, and the busy
-                // flags are not reset.
+                // flags are reset by the caller's OnFailure step.
                 throw;
 
             }
