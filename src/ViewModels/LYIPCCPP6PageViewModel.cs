@@ -20,6 +20,7 @@ using Syncfusion.SfChart.XForms;
 
 using Acr.UserDialogs;
 using XFLib.Services;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -403,7 +404,7 @@ namespace lanlaLor.ViewModels
                 IsPage1Running = true;
                 IsPage2Running = false;
 
-                setAsyncData1();
+                setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
 
             Page2OpenTapCommand = new DelegateCommand(() =>
@@ -411,7 +412,7 @@ namespace lanlaLor.ViewModels
                 IsPage1Running = false;
                 IsPage2Running = true;
 
-                setAsyncData2();
+                setAsyncData2().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
         }
         #endregion
@@ -430,7 +431,7 @@ namespace lanlaLor.ViewModels
         public void OnNavigatedTo(INavigationParameters parameters)
         {
             //初始化時加載
-            setAsyncData1();
+            setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             //設定30s定時查詢資料
             if (timerScheduled == null)
