@@ -22,6 +22,7 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using XFLib.Services;
 using lanlaLor.Models;
 using Newtonsoft.Json.Linq;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -443,7 +444,7 @@ namespace lanlaLor.ViewModels
         {
             // The returned task is not awaited, so the timer is set up immediately while the first
             // load is still running.
-            setAsyncData();
+            setAsyncData().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             if (timerScheduled == null)
             {
@@ -497,8 +498,8 @@ namespace lanlaLor.ViewModels
             string LYIPCCPVC22561SSPE2Tag = "[ { \"server\": \"LYRTPMS\",\"tag\": \"LY_PVC2_2561_SS_PE2\"} ]";
             string LYIPCCPVC22562TempPE2Tag = "[ { \"server\": \"LYRTPMS\",\"tag\": \"LY_PVC2_2562_Temp_PE2\"} ]";
 
-            // If any read throws, the remaining assignments are skipped and the busy flags stay as
-            // they were set above.
+            // If any read throws, the remaining assignments are skipped and the caller's OnFailure
+            // step resets the busy flags.
             LYIPCCPVC22558FlowValue = await getAsyncValueData(LYIPCCPVC22558FlowPE2Tag) + " M3/H";
             LYIPCCPVC22559PHValue = await getAsyncValueData(LYIPCCPVC22559PHPE2Tag) + " pH";
             LYIPCCPVC22560CODValue = await getAsyncValueData(LYIPCCPVC22560CODPE2Tag) + " ppm";
