@@ -19,6 +19,7 @@ using Xamarin.Forms;
 using System.ComponentModel;
 using XFLib.Services;
 using lanlaLor.Views;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -97,14 +98,14 @@ namespace lanlaLor.ViewModels
             {
                 IsPage1Running = true;
                 IsPage2Running = false;
-                setAsyncData1();
+                setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
 
             Page2OpenTapCommand = new DelegateCommand(() =>
             {
                 IsPage1Running = false;
                 IsPage2Running = true;
-                setAsyncData2();
+                setAsyncData2().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
         }
 
@@ -118,7 +119,7 @@ namespace lanlaLor.ViewModels
         public void OnNavigatedTo(INavigationParameters parameters)
         {
             // Always loads tab 1, whichever tab flag is set. The call is not awaited.
-            setAsyncData1();
+            setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             // The timer is built once per view model. Later visits reuse it.
             if (timerScheduled == null)
             {
