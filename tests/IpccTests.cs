@@ -166,13 +166,13 @@ namespace lanlaLor.Tests
         {
             using var h = Harness.Start();
             OpenIpcc(h);
-            // UT2 shows the Units of the event point's records (the Server's count of the last day's); UT3 and VCM3 the first record of the last day.
+            // UT2 shows the Units of the event point's records (the Server's count of the last day's); UT3 and VCM3 the newest record of the last day.
             CheckUnit(h, "UT2", Ppm, tag => Between(h, tag, DateTime.Now.AddDays(-1), DateTime.Now).Count().ToString(),
                 "2512_NH3 2513_CL2 2514_HCL 2515_NH3 2516_CL2 2517_HCL", "2518_HCL 2519_CL2");
-            string First(string tag) => ((double)Between(h, tag, DateTime.Now.AddDays(-1), DateTime.Now).First()["value"]).ToString();
-            CheckUnit(h, "UT3", m => m == "OPACITY" || m == "O2" ? " %" : m == "TEMP" ? " ℃" : m == "FLOW" ? " M/s" : " ppm", First,
+            string Newest(string tag) => ((double)Between(h, tag, DateTime.Now.AddDays(-1), DateTime.Now).Last()["value"]).ToString();
+            CheckUnit(h, "UT3", m => m == "OPACITY" || m == "O2" ? " %" : m == "TEMP" ? " ℃" : m == "FLOW" ? " M/s" : " ppm", Newest,
                 "2584_OPACITY 2585_Sox 2586_Nox 2587_TEMP 2588_FLOW 2589_O2", "2590_CO");
-            CheckUnit(h, "VCM3", m => m == "OPACITY" ? " %" : m == "TEMP" ? " ℃" : m == "FLOW" ? " m/s" : m == "O2" ? " vol%" : " ppm", First,
+            CheckUnit(h, "VCM3", m => m == "OPACITY" ? " %" : m == "TEMP" ? " ℃" : m == "FLOW" ? " m/s" : m == "O2" ? " vol%" : " ppm", Newest,
                 "2570_OPACITY 2571_SOX 2572_NOX 2573_TEMP 2574_FLOW 2575_O2",
                 "2576_CO 2577_OPACITY 2578_SOX 2579_NOX 2580_TEMP 2581_FLOW",
                 "2582_O2 2583_CO");

@@ -15,6 +15,7 @@ using Prism.Services;
 using Xamarin.Forms;
 using lanlaLor.Models;
 using XFLib.Services;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -509,13 +510,13 @@ namespace lanlaLor.ViewModels
             {
                 IsPage1Running = true;
                 IsPage2Running = false;
-                setAsyncData1();
+                setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
             Page2OpenTapCommand = new DelegateCommand(() =>
             {
                 IsPage1Running = false;
                 IsPage2Running = true;
-                setAsyncData2();
+                setAsyncData2().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
 
         }
@@ -535,7 +536,7 @@ namespace lanlaLor.ViewModels
         {
             // Every arrival reloads page 1 data. After that, the timer follows whichever tab flag
             // is set.
-            setAsyncData1();
+            setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             // The timer is created once and then reused. On later arrivals, Stop followed by Start
             // restarts the full 30 second wait.
@@ -865,10 +866,11 @@ namespace lanlaLor.ViewModels
                 string responseBody = await response.Content.ReadAsStringAsync();
                 JObject Obj1 = JObject.Parse(responseBody);
 
-                // The Recorded link is turned into text and "?maxCount=1" is appended, which
-                // assumes the link has no query string of its own. For example, ".../recorded"
-                // becomes ".../recorded?maxCount=1".
-                string COUNTqueryString = Obj1["Links"]["Recorded"] + "?maxCount=1";
+                // The Recorded link is turned into text and a reversed time range with
+                // maxCount=1 is appended, so the newest value comes first. This assumes the link
+                // has no query string of its own. For example, ".../recorded" becomes
+                // ".../recorded?startTime=*&endTime=*-1d&maxCount=1".
+                string COUNTqueryString = Obj1["Links"]["Recorded"] + "?startTime=*&endTime=*-1d&maxCount=1";
 
                 HttpResponseMessage response3 = await client.GetAsync(COUNTqueryString);
                 response3.EnsureSuccessStatusCode();

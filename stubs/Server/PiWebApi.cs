@@ -272,8 +272,11 @@ namespace Server
             {
                 return Error(400, $"Cannot parse maxCount '{max}'.");
             }
-            var items = Values(tag, now).Where(v => v.Time >= start && v.Time <= end).Take(maxCount)
-                .Select(v => Item(data, tag, v.Time, v.Value)).ToList();
+            // A start later than the end asks for the values newest first, as PI answers it.
+            var inRange = start <= end
+                ? Values(tag, now).Where(v => v.Time >= start && v.Time <= end)
+                : Values(tag, now).Where(v => v.Time <= start && v.Time >= end).Reverse();
+            var items = inRange.Take(maxCount).Select(v => Item(data, tag, v.Time, v.Value)).ToList();
             answer = new JObject
             {
                 ["Links"] = new JObject(),
