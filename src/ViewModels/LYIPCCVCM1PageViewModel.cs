@@ -16,6 +16,7 @@ using System.Runtime.InteropServices.ComTypes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net.Http.Headers;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -129,7 +130,7 @@ namespace lanlaLor.ViewModels
                 IsPage1Running = true;
                 IsPage2Running = false;
                 IsPage3Running = false;
-                setAsyncData1();
+                setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
 
             Page2OpenTapCommand = new DelegateCommand(() =>
@@ -137,7 +138,7 @@ namespace lanlaLor.ViewModels
                 IsPage1Running = false;
                 IsPage2Running = true;
                 IsPage3Running = false;
-                setAsyncData2();
+                setAsyncData2().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
 
             Page3OpenTapCommand = new DelegateCommand(() =>
@@ -145,7 +146,7 @@ namespace lanlaLor.ViewModels
                 IsPage1Running = false;
                 IsPage2Running = false;
                 IsPage3Running = true;
-                setAsyncData3();
+                setAsyncData3().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
         }
 
@@ -166,7 +167,7 @@ namespace lanlaLor.ViewModels
         public void OnNavigatedTo(INavigationParameters parameters)
         {
             // 頁面進場
-            setAsyncData1();
+            setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             if (timerScheduled == null)
             {
@@ -221,7 +222,7 @@ namespace lanlaLor.ViewModels
             // The busy flags go up before the fetches and come down only after the last one.
             // Fetches run one after another: twelve tags at two requests each make 24 sequential
             // requests for this tab. If any request throws, the remaining fields keep their old
-            // text and IsRunning1 stays true.
+            // text and the caller's OnFailure step resets the busy flags.
             IsRunning1 = true;
             IsRunning2 = false;
 
