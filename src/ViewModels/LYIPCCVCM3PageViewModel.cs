@@ -22,6 +22,7 @@ using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using lanlaLor.Helpers;
 
 
 namespace lanlaLor.ViewModels
@@ -161,7 +162,7 @@ namespace lanlaLor.ViewModels
                 IsPage2Running = false;
                 IsPage3Running = false;
 
-                setAsyncData1();
+                setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
 
             this.Page2OpenTapCommand = new DelegateCommand(() =>
@@ -170,7 +171,7 @@ namespace lanlaLor.ViewModels
                 IsPage2Running = true;
                 IsPage3Running = false;
 
-                setAsyncData2();
+                setAsyncData2().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
 
             this.Page3OpenTapCommand = new DelegateCommand(() =>
@@ -179,7 +180,7 @@ namespace lanlaLor.ViewModels
                 IsPage2Running = false;
                 IsPage3Running = true;
 
-                setAsyncData3();
+                setAsyncData3().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
         }
 
@@ -192,7 +193,7 @@ namespace lanlaLor.ViewModels
         {
             // Every arrival loads the first tab's data. After that the timer refreshes whichever
             // page flag is currently set.
-            setAsyncData1();
+            setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             // The timer is created only once per view model. Later arrivals restart it instead of
             // adding a second timer.
