@@ -74,6 +74,10 @@ namespace lanlaLor.ViewModels
 
             AllStateChangeCommand = new DelegateCommand(async () =>
             {
+                if (MsgSubscriptionNodes.Count == 0)
+                {
+                    return;
+                }
                 // Captured before any change, because RefreshAllItemText at the end rewrites
                 // SelectAllText and both branches below must use the label as it was when tapped.
                 var helper = SelectAllText;
@@ -289,6 +293,7 @@ namespace lanlaLor.ViewModels
                 await loginManager.ReadFromFileAsync();
                 await msgSubscriptionManager.ReadFromFileAsync();
                 MsgSubscriptionNodes.Clear();
+                HasLoadedMsgSubscriptionDatums.Clear();
                 AllItems = 0;
                 AllCheckedItems = 0;
                 foreach (var item in this.msgSubscriptionManager.Items.Data)
