@@ -35,9 +35,9 @@ namespace lanlaLor.Tests
 
             PickRangeAndLoad(h);
 
-            // The picked values are added to the plotted ones.
+            // The picked values take the place of the plotted ones.
             var picked = values.Where(v => v.HoursAgo > 3.5 && v.HoursAgo <= 10.5).ToList();
-            AssertSeries(h.Phone.Screen(), lastSeven.Count + picked.Count, picked.Last());
+            AssertSeries(h.Phone.Screen(), picked.Count, picked.Last());
         }
 
         // Picks 10.5 h ago to 3.5 h ago in the settings and queries.

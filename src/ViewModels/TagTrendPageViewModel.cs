@@ -743,6 +743,7 @@ namespace lanlaLor.ViewModels
                     Jarr1 = jsonData["Items"].ToString();
                     JsonDataCollection = JsonConvert.DeserializeObject<List<Item>>(Jarr1);
                     #region
+                    Data.Clear();
                     if (JsonDataCollection.Count == 0)
                     {
                         Data.Add(new LinkValue2
