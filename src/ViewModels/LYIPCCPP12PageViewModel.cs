@@ -13,6 +13,7 @@ using Xamarin.Forms;
 using lanlaLor.Models;
 using XFLib.Services;
 using lanlaLor.Helpers;
+using System.Linq;
 
 namespace lanlaLor.ViewModels
 {
@@ -358,7 +359,10 @@ namespace lanlaLor.ViewModels
                             strReturn = "Pt Created";
                             // 加入類別到數據集合
 
-                            valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                            if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == Obj1["WebId"].ToString()))
+                            {
+                                valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                            }
                         }
                         else if (strText == "Not Connect")
                         {
@@ -367,7 +371,10 @@ namespace lanlaLor.ViewModels
                             strReturn = "Not Connect";
                             // 加入類別到數據集合
 
-                            valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                            if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == Obj1["WebId"].ToString()))
+                            {
+                                valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                            }
                         }
                         else if (strText == "Arc Off-line")
                         {

@@ -16,6 +16,7 @@ using Xamarin.Forms;
 using lanlaLor.Models;
 using XFLib.Services;
 using lanlaLor.Helpers;
+using System.Linq;
 
 namespace lanlaLor.ViewModels
 {
@@ -433,13 +434,19 @@ namespace lanlaLor.ViewModels
                         // A new entry is added on every read that reports this state, including on
                         // each 30-second refresh. WebID comes from the first response, not the
                         // value response.
-                        valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = (Obj1["WebId"]).ToString() });
+                        if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == (Obj1["WebId"]).ToString()))
+                        {
+                            valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = (Obj1["WebId"]).ToString() });
+                        }
                         retValue = "Pt Created";
                     }
                     else if ((Convert.ToString(Obj2["Value"]["Name"])) == "Not Connect")
                     {
                         Jarr2 = (Convert.ToString(Obj2["Timestamp"]));
-                        valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = (Obj1["WebId"]).ToString() });
+                        if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == (Obj1["WebId"]).ToString()))
+                        {
+                            valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = (Obj1["WebId"]).ToString() });
+                        }
                         retValue = "Not Connect";
                     }
                     else if ((Convert.ToString(Obj2["Value"]["Name"])) == "Arc Off-line")
@@ -489,7 +496,7 @@ namespace lanlaLor.ViewModels
         private async Task<string> getAsyncCountData(string valueTag)
         {
             string retValue = "";
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var valueTags = JsonConvert.DeserializeObject<List<PITag>>(valueTag);
             string url = $@"https://pivision.plant.example/piwebapi/points?path=\\{valueTags[0].server}\{valueTags[0].tag}";
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");

@@ -16,6 +16,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using XFLib.Services;
 using lanlaLor.Helpers;
+using System.Linq;
 
 namespace lanlaLor.ViewModels
 {
@@ -1057,16 +1058,18 @@ namespace lanlaLor.ViewModels
                         Jarr2 = Convert.ToString(o2["Timestamp"].Value<JValue>());
 
                         // This state, and "Not Connect" below, also appends an entry to valueData
-                        // carrying the point's WebId. Each refresh that sees the state appends
-                        // again, and nothing shown removes entries, so one WebId can appear
-                        // several times.
-                        valueData.Add(new LinkValue4
+                        // carrying the point's WebId, once per point and state. Nothing shown
+                        // removes entries.
+                        if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == o1["WebId"].ToString()))
                         {
-                            Value = "Pt Created",
-                            Count = 0,
-                            ColumnSpan = 0,
-                            WebID = o1["WebId"].ToString()
-                        });
+                            valueData.Add(new LinkValue4
+                            {
+                                Value = "Pt Created",
+                                Count = 0,
+                                ColumnSpan = 0,
+                                WebID = o1["WebId"].ToString()
+                            });
+                        }
 
 
                         value = "Pt Created";
@@ -1075,13 +1078,16 @@ namespace lanlaLor.ViewModels
                     {
                         Jarr2 = Convert.ToString(o2["Timestamp"].Value<JValue>());
 
-                        valueData.Add(new LinkValue4
+                        if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == o1["WebId"].ToString()))
                         {
-                            Value = "Not Connect",
-                            Count = 0,
-                            ColumnSpan = 0,
-                            WebID = o1["WebId"].ToString()
-                        });
+                            valueData.Add(new LinkValue4
+                            {
+                                Value = "Not Connect",
+                                Count = 0,
+                                ColumnSpan = 0,
+                                WebID = o1["WebId"].ToString()
+                            });
+                        }
 
 
                         value = "Not Connect";

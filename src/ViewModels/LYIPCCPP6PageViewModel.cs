@@ -21,6 +21,7 @@ using Syncfusion.SfChart.XForms;
 using Acr.UserDialogs;
 using XFLib.Services;
 using lanlaLor.Helpers;
+using System.Linq;
 
 namespace lanlaLor.ViewModels
 {
@@ -1015,13 +1016,19 @@ namespace lanlaLor.ViewModels
                         // carrying the point's WebId from the first response. Nothing in this
                         // class removes entries, so every refresh that sees one of these states
                         // adds another.
-                        valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == Obj1["WebId"].ToString()))
+                        {
+                            valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        }
                         value = "Pt Created";
                     }
                     else if (Convert.ToString(Obj["Value"]["Name"].Value<JValue>()) == "Not Connect")
                     {
                         Jarr2 = Convert.ToString(Obj["Timestamp"].Value<JValue>());
-                        valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == Obj1["WebId"].ToString()))
+                        {
+                            valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        }
                         value = "Not Connect";
                     }
                     else if (Convert.ToString(Obj["Value"]["Name"].Value<JValue>()) == "Arc Off-line")

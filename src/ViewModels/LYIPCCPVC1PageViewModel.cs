@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using lanlaLor.Models;
 using XFLib.Services;
 using Xamarin.Forms;
+using System.Linq;
 
 namespace lanlaLor.ViewModels
 {
@@ -368,13 +369,16 @@ namespace lanlaLor.ViewModels
                         // Only the "Pt Created" and "Not Connect" statuses also record an entry in
                         // valueData, keyed by the WebId from the first response. The other
                         // statuses only set the returned text.
-                        valueData.Add(new LinkValue4()
+                        if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == Obj1["WebId"].ToString()))
                         {
-                            Value = "Pt Created",
-                            Count = 0,
-                            ColumnSpan = 0,
-                            WebID = Obj1["WebId"].ToString()
-                        });
+                            valueData.Add(new LinkValue4()
+                            {
+                                Value = "Pt Created",
+                                Count = 0,
+                                ColumnSpan = 0,
+                                WebID = Obj1["WebId"].ToString()
+                            });
+                        }
 
                         value = "Pt Created";
 
@@ -382,13 +386,16 @@ namespace lanlaLor.ViewModels
                     else if (Convert.ToString(Obj2["Value"]["Name"]) == "Not Connect")
                     {
                         Jarr2 = Convert.ToString(Obj2["Timestamp"]);
-                        valueData.Add(new LinkValue4()
+                        if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == Obj1["WebId"].ToString()))
                         {
-                            Value = "Not Connect",
-                            Count = 0,
-                            ColumnSpan = 0,
-                            WebID = Obj1["WebId"].ToString()
-                        });
+                            valueData.Add(new LinkValue4()
+                            {
+                                Value = "Not Connect",
+                                Count = 0,
+                                ColumnSpan = 0,
+                                WebID = Obj1["WebId"].ToString()
+                            });
+                        }
 
                         value = "Not Connect";
                     }

@@ -23,6 +23,7 @@ using XFLib.Services;
 using lanlaLor.Models;
 using Newtonsoft.Json.Linq;
 using lanlaLor.Helpers;
+using System.Linq;
 
 namespace lanlaLor.ViewModels
 {
@@ -31,8 +32,7 @@ namespace lanlaLor.ViewModels
 
         /// <summary>
         /// Only getAsyncValueData adds to this collection, and only for the "Pt Created" and "Not
-        /// Connect" states. Nothing in this class clears it, so each refresh that meets one of
-        /// those states appends another entry.
+        /// Connect" states, once per point and state. Nothing in this class clears it.
         /// </summary>
         ObservableCollection<LinkValue4> _valueData = new ObservableCollection<LinkValue4>();
         public ObservableCollection<LinkValue4> valueData
@@ -666,14 +666,20 @@ namespace lanlaLor.ViewModels
                             Jarr2 = Convert.ToString(o3["Timestamp"].Value<JValue>());
                             // The WebID comes from the first response, and Count and ColumnSpan
                             // are fixed at zero for these status entries.
-                            valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0.00, ColumnSpan = 0.00, WebID = o1["WebId"].ToString() });
+                            if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == o1["WebId"].ToString()))
+                            {
+                                valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0.00, ColumnSpan = 0.00, WebID = o1["WebId"].ToString() });
+                            }
 
                             value = "Pt Created";
                         }
                         else if (Convert.ToString(o3["Value"]["Name"].Value<JValue>()) == "Not Connect")
                         {
                             Jarr2 = Convert.ToString(o3["Timestamp"].Value<JValue>());
-                            valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0.00, ColumnSpan = 0.00, WebID = o1["WebId"].ToString() });
+                            if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == o1["WebId"].ToString()))
+                            {
+                                valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0.00, ColumnSpan = 0.00, WebID = o1["WebId"].ToString() });
+                            }
 
                             value = "Not Connect";
                         }

@@ -20,6 +20,7 @@ using System.ComponentModel;
 using XFLib.Services;
 using lanlaLor.Views;
 using lanlaLor.Helpers;
+using System.Linq;
 
 namespace lanlaLor.ViewModels
 {
@@ -395,15 +396,21 @@ namespace lanlaLor.ViewModels
                     else if (Convert.ToString(tempObj["Value"]["Name"].Value<JValue>()) == "Pt Created")
                     {
                         Jarr2 = Convert.ToString(tempObj["Timestamp"].Value<JValue>());
-                        // These two states also append an entry to valueData, so each fetch that
-                        // sees them adds another entry. Nothing here removes entries.
-                        valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        // These two states also append an entry to valueData, once per point and
+                        // state. Nothing here removes entries.
+                        if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == Obj1["WebId"].ToString()))
+                        {
+                            valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        }
                         value = "Pt Created";
                     }
                     else if (Convert.ToString(tempObj["Value"]["Name"].Value<JValue>()) == "Not Connect")
                     {
                         Jarr2 = Convert.ToString(tempObj["Timestamp"].Value<JValue>());
-                        valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == Obj1["WebId"].ToString()))
+                        {
+                            valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        }
                         value = "Not Connect";
                     }
                     else if (Convert.ToString(tempObj["Value"]["Name"].Value<JValue>()) == "Arc Off-line")

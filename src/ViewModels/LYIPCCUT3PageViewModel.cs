@@ -16,6 +16,7 @@ using Xamarin.Forms;
 using lanlaLor.Models;
 using XFLib.Services;
 using lanlaLor.Helpers;
+using System.Linq;
 
 namespace lanlaLor.ViewModels
 {
@@ -34,7 +35,7 @@ namespace lanlaLor.ViewModels
 
         /// <summary>
         /// Items are appended here only when a value fetch sees the "Pt Created" or "Not Connect"
-        /// state. Each such fetch appends again, so repeated refreshes add one item per occurrence.
+        /// state, once per point and state.
         /// </summary>
         private ObservableCollection<LinkValue4> valueData_ = new ObservableCollection<LinkValue4>();
         public ObservableCollection<LinkValue4> valueData
@@ -790,13 +791,19 @@ namespace lanlaLor.ViewModels
                         Jarr2 = Convert.ToString(Obj2["Timestamp"].Value<JValue>());
                         // Only this state and "Not Connect" add to valueData. The WebId comes from
                         // the first, point-lookup response.
-                        valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0.00, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == Obj1["WebId"].ToString()))
+                        {
+                            valueData.Add(new LinkValue4 { Value = "Pt Created", Count = 0.00, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        }
                         Value = "Pt Created";
                     }
                     else if (Convert.ToString(Obj2["Value"]["Name"].Value<JValue>()) == "Not Connect")
                     {
                         Jarr2 = Convert.ToString(Obj2["Timestamp"].Value<JValue>());
-                        valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0.00, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == Obj1["WebId"].ToString()))
+                        {
+                            valueData.Add(new LinkValue4 { Value = "Not Connect", Count = 0.00, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        }
                         Value = "Not Connect";
                     }
                     else if (Convert.ToString(Obj2["Value"]["Name"].Value<JValue>()) == "Arc Off-line")

@@ -17,6 +17,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net.Http.Headers;
 using lanlaLor.Helpers;
+using System.Linq;
 
 namespace lanlaLor.ViewModels
 {
@@ -603,25 +604,31 @@ namespace lanlaLor.ViewModels
                         // Unlike the other statuses, this one and "Not Connect" also store the
                         // point's WebId from the first response in valueData.
                         Jarr2 = Convert.ToString(Obj2["Timestamp"]);
-                        valueData.Add(new LinkValue4
+                        if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == Obj1["WebId"].ToString()))
                         {
-                            Value = "Pt Created",
-                            Count = 0,
-                            ColumnSpan = 0,
-                            WebID = Obj1["WebId"].ToString()
-                        });
+                            valueData.Add(new LinkValue4
+                            {
+                                Value = "Pt Created",
+                                Count = 0,
+                                ColumnSpan = 0,
+                                WebID = Obj1["WebId"].ToString()
+                            });
+                        }
                         value = "Pt Created";
                     }
                     else if (Convert.ToString(Obj2["Value"]["Name"]) == "Not Connect")
                     {
                         Jarr2 = Convert.ToString(Obj2["Timestamp"]);
-                        valueData.Add(new LinkValue4
+                        if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == Obj1["WebId"].ToString()))
                         {
-                            Value = "Not Connect",
-                            Count = 0,
-                            ColumnSpan = 0,
-                            WebID = Obj1["WebId"].ToString()
-                        });
+                            valueData.Add(new LinkValue4
+                            {
+                                Value = "Not Connect",
+                                Count = 0,
+                                ColumnSpan = 0,
+                                WebID = Obj1["WebId"].ToString()
+                            });
+                        }
                         value = "Not Connect";
                     }
                     else if (Convert.ToString(Obj2["Value"]["Name"]) == "Arc Off-line")

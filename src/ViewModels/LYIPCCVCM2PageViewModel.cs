@@ -15,6 +15,7 @@ using lanlaLor.Models;
 using lanlaLor.Views;
 using XFLib.Services;
 using System.ComponentModel;
+using System.Linq;
 
 namespace lanlaLor.ViewModels
 {
@@ -1012,17 +1013,21 @@ namespace lanlaLor.ViewModels
                     else if (Convert.ToString(Obj2["Value"]["Name"].Value<JValue>().ToString()) == "Pt Created")
                     {
                         // Only this state and "Not Connect" also add an entry to valueData, keyed
-                        // by the point's WebId from the first response. An entry is appended on
-                        // every fetch that returns one of these states, so one detector can appear
-                        // several times.
+                        // by the point's WebId from the first response, once per point and state.
                         Jarr2 = Convert.ToString(Obj2["Timestamp"].Value<JValue>().ToString());
-                        valueData.Add(new LinkValue4() { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == Obj1["WebId"].ToString()))
+                        {
+                            valueData.Add(new LinkValue4() { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        }
                         value = "Pt Created";
                     }
                     else if (Convert.ToString(Obj2["Value"]["Name"].Value<JValue>().ToString()) == "Not Connect")
                     {
                         Jarr2 = Convert.ToString(Obj2["Timestamp"].Value<JValue>().ToString());
-                        valueData.Add(new LinkValue4() { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == Obj1["WebId"].ToString()))
+                        {
+                            valueData.Add(new LinkValue4() { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        }
                         value = "Not Connect";
                     }
                     else if (Convert.ToString(Obj2["Value"]["Name"].Value<JValue>().ToString()) == "Arc Off-line")

@@ -23,6 +23,7 @@ using Newtonsoft.Json.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using lanlaLor.Helpers;
+using System.Linq;
 
 
 namespace lanlaLor.ViewModels
@@ -571,18 +572,24 @@ namespace lanlaLor.ViewModels
                     {
                         Jarr2 = Convert.ToString(Obj["Timestamp"].Value<JValue>());
                         // Only "Pt Created" and "Not Connect" add an entry to valueData, keyed by
-                        // the WebId from the first response. Each refresh that sees the state adds
-                        // another entry, and nothing here removes them.
-                        valueData.Add(
-                            new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        // the WebId from the first response, once per point and state. Nothing here
+                        // removes them.
+                        if (!valueData.Any(v => v.Value == "Pt Created" && v.WebID == Obj1["WebId"].ToString()))
+                        {
+                            valueData.Add(
+                                new LinkValue4 { Value = "Pt Created", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        }
 
                         value = "Pt Created";
                     }
                     else if (Convert.ToString(Obj["Value"]["Name"].Value<JValue>()) == "Not Connect")
                     {
                         Jarr2 = Convert.ToString(Obj["Timestamp"].Value<JValue>());
-                        valueData.Add(
-                            new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        if (!valueData.Any(v => v.Value == "Not Connect" && v.WebID == Obj1["WebId"].ToString()))
+                        {
+                            valueData.Add(
+                                new LinkValue4 { Value = "Not Connect", Count = 0, ColumnSpan = 0, WebID = Obj1["WebId"].ToString() });
+                        }
 
                         value = "Not Connect";
                     }
