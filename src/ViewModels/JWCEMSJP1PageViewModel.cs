@@ -13,6 +13,7 @@ using Device = Xamarin.Forms.Device;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Net.Http;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -138,7 +139,7 @@ namespace lanlaLor.ViewModels
         /// </summary>
         public void OnNavigatedTo(INavigationParameters parameters)
         {
-            setAsyncData();
+            setAsyncData().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             if (timerScheduled == null)
             {
                 timerScheduled = new StoppableTimer(TimeSpan.FromSeconds(30), () =>

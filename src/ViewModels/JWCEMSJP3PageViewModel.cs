@@ -12,6 +12,7 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Threading;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -428,7 +429,7 @@ namespace lanlaLor.ViewModels
         {
             // Not awaited, so the timer is created and started while the first load is still in
             // progress.
-            setAsyncData();
+            setAsyncData().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             if (timerScheduled == null)
             {
@@ -510,8 +511,8 @@ namespace lanlaLor.ViewModels
 
             JWCEMSJP3O2Value = JWCEMSJP3O2ValueAndCount[0] + " %";
 
-            // If any fetch above throws, these lines are skipped and the flags stay in the loading
-            // state.
+            // If any fetch above throws, these lines are skipped and the caller's OnFailure step
+            // resets the flags.
             IsRunning1 = false;
             IsRunning2 = true;
         }

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using lanlaLor.Models;
 using XFLib.Services;
 using Xamarin.Forms;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -70,7 +71,7 @@ namespace lanlaLor.ViewModels
         {
             // The first load is started and not awaited, so the timer is set up while the six
             // requests are still running.
-            setAsyncData();
+            setAsyncData().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             // The timer is created once per view model, and returning to the page restarts it, so
             // a single refresh loop runs per instance.

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using XFLib.Services;
 using lanlaLor.Models;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -79,7 +80,7 @@ namespace lanlaLor.ViewModels
         {
             // This call is not awaited, so the timer below starts without waiting for the first
             // load to finish.
-            setAsyncData();
+            setAsyncData().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             // The timer is created on the first visit only. Later visits restart the same timer,
             // so there is never more than one.
             if (timerScheduled == null)

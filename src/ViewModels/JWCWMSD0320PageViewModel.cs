@@ -14,6 +14,7 @@ using lanlaLor.Models;
 using XFLib.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -449,7 +450,7 @@ namespace lanlaLor.ViewModels
         public void OnNavigatedTo(INavigationParameters parameters)
         {
             // Loads at once so the screen is not blank until the first 30-second tick.
-            setAsyncData();
+            setAsyncData().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             if (timerScheduled == null)
             {
 

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using lanlaLor.Models;
 using XFLib.Services;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -80,7 +81,7 @@ namespace lanlaLor.ViewModels
 
         public void OnNavigatedTo(INavigationParameters parameters)
         {
-            setAsyncData();
+            setAsyncData().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             if (timerScheduled == null)
             {
@@ -181,7 +182,7 @@ namespace lanlaLor.ViewModels
             var value2 = await getAsyncCurrentValue(valueTag);
 
             double result0;
-            return Double.TryParse(value2["Value"]["Name"].ToString(), out result0) ? value2["Value"]["Name"].ToString() : "";
+            return value2["Value"] is JObject && Double.TryParse(value2["Value"]["Name"].ToString(), out result0) ? value2["Value"]["Name"].ToString() : "";
         }
     }
 }

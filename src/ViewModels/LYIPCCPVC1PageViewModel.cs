@@ -15,6 +15,7 @@ using lanlaLor.Models;
 using XFLib.Services;
 using Xamarin.Forms;
 using System.Linq;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -82,14 +83,14 @@ namespace lanlaLor.ViewModels
 
                 IsPage1Running = true;
                 IsPage2Running = false;
-                setAsyncData1();
+                setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             });
             Page2OpenTapCommand = new DelegateCommand(() => {
 
                 IsPage1Running = false;
                 IsPage2Running = true;
-                setAsyncData2();
+                setAsyncData2().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
 
             });
         }
@@ -104,7 +105,7 @@ namespace lanlaLor.ViewModels
         {
             // The load is not awaited, so the timer starts while the first load is still running.
             // Exceptions from the load stay in the returned Task.
-            setAsyncData1();
+            setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             // The timer is created once per view model. Later navigations stop and restart it,
             // which begins a fresh 30-second interval instead of creating a second timer.
             if (timerScheduled == null)

@@ -16,6 +16,7 @@ using lanlaLor.Views;
 using XFLib.Services;
 using System.ComponentModel;
 using System.Linq;
+using lanlaLor.Helpers;
 
 namespace lanlaLor.ViewModels
 {
@@ -632,21 +633,21 @@ namespace lanlaLor.ViewModels
                 IsPage1Running = true;
                 IsPage2Running = false;
                 IsPage3Running = false;
-                setAsyncData1();
+                setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
             Page2OpenTapCommand = new DelegateCommand(() =>
             {
                 IsPage1Running = false;
                 IsPage2Running = true;
                 IsPage3Running = false;
-                setAsyncData2();
+                setAsyncData2().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
             Page3OpenTapCommand = new DelegateCommand(() =>
             {
                 IsPage1Running = false;
                 IsPage2Running = false;
                 IsPage3Running = true;
-                setAsyncData3();
+                setAsyncData3().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             });
         }
 
@@ -664,7 +665,7 @@ namespace lanlaLor.ViewModels
         /// </summary>
         public void OnNavigatedTo(INavigationParameters parameters)
         {
-            setAsyncData1();
+            setAsyncData1().OnFailure(() => { IsRunning1 = false; IsRunning2 = true; });
             // The timer is built once per view model and reused. Later arrivals stop and start it,
             // so the 30-second interval counts from the arrival rather than from the last tick.
             if (timerScheduled == null)
