@@ -279,7 +279,7 @@ namespace lanlaLor.ViewModels
                             // outer handler and ends the whole pass.
                             try
                             {
-                                var tagServerPath = $"https://pivision.example/piwebapi/points?path=\\ {aiJsonDataCollection[i].server}\\{aiJsonDataCollection[i].tag}";
+                                var tagServerPath = $"https://pivision.example/piwebapi/points?path=\\\\{aiJsonDataCollection[i].server}\\{aiJsonDataCollection[i].tag}";
 
                                 //使用指定的身分驗證配置
                                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");
@@ -473,7 +473,7 @@ namespace lanlaLor.ViewModels
                             // read.
                             try
                             {
-                                var tagServerPath = $"https://pivision.example/piwebapi/points?path=\\ {aiJsonDataCollection[i].server}\\{aiJsonDataCollection[i].tag}";
+                                var tagServerPath = $"https://pivision.example/piwebapi/points?path=\\\\{aiJsonDataCollection[i].server}\\{aiJsonDataCollection[i].tag}";
 
                                 //使用指定的身分驗證配置
                                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");

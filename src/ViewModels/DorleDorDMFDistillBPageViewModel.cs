@@ -155,7 +155,7 @@ namespace lanlaLor.ViewModels
                             {
                                 try
                                 {
-                                    var urlUrl1 = "https://pivision.plant.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
+                                    var urlUrl1 = "https://pivision.plant.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
                                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "BASIC_AUTH_CREDENTIALS_PLACEHOLDER");
                                     var responseBody = await client.GetAsync(urlUrl1);
                                     responseBody.EnsureSuccessStatusCode();
@@ -377,7 +377,7 @@ namespace lanlaLor.ViewModels
                             }
                             try {
                                 if (i >= aiJsonDataCollection.Count) {
-                                    var urlUrl1 = "https://pivision.plant.example/piwebapi/points?path=\\ " + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
+                                    var urlUrl1 = "https://pivision.plant.example/piwebapi/points?path=\\\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
                                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "BASIC_AUTH_CREDENTIALS_PLACEHOLDER");
                                     var responseBody = await client.GetAsync(urlUrl1);
                                     responseBody.EnsureSuccessStatusCode();
@@ -423,7 +423,7 @@ namespace lanlaLor.ViewModels
                             if (i < aiJsonDataCollection.Count) {
                                 try
                                 {
-                                    var urlUrl1 = "https://pivision.plant.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
+                                    var urlUrl1 = "https://pivision.plant.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
                                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "BASIC_AUTH_CREDENTIALS_PLACEHOLDER");
                                     var responseBody = await client.GetAsync(urlUrl1);
                                     responseBody.EnsureSuccessStatusCode();
@@ -547,7 +547,7 @@ namespace lanlaLor.ViewModels
                         
                           
                             try {
-                                var urlUrl1 = "https://pivision.plant.example/piwebapi/points?path=\\ " + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
+                                var urlUrl1 = "https://pivision.plant.example/piwebapi/points?path=\\\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
                                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "BASIC_AUTH_CREDENTIALS_PLACEHOLDER");
                                 var responseBody = await client.GetAsync(urlUrl1);
                                 responseBody.EnsureSuccessStatusCode();

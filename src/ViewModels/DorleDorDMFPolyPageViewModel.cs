@@ -212,7 +212,7 @@ namespace lanlaLor.ViewModels
                                     // point by its server and tag path. Its JSON gives Descriptor,
                                     // Name, WebId and Links.Value. The second request follows
                                     // Links.Value to get the current Value and Timestamp.
-                                    var Url3 = "https://historian.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
+                                    var Url3 = "https://historian.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
                                     // Every request on this client sends the Authorization header
                                     // from here on, including the Links.Value URL fetched next.
                                     // The two tag-service requests above were sent before it was
@@ -446,7 +446,7 @@ namespace lanlaLor.ViewModels
                             {
                                 try
                                 {
-                                    var Url3 = "https://historian.example/piwebapi/points?path=\\ " + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
+                                    var Url3 = "https://historian.example/piwebapi/points?path=\\\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
                                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<PI_WEB_API_BASIC_CREDENTIALS>");
                                     var response3 = await client.GetAsync(Url3);
                                     response3.EnsureSuccessStatusCode();
@@ -505,7 +505,7 @@ namespace lanlaLor.ViewModels
                             {
                                 try
                                 {
-                                    var Url3 = "https://historian.example/piwebapi/points?path=\\ " + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
+                                    var Url3 = "https://historian.example/piwebapi/points?path=\\\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].server + "\\" + diJsonDataCollection[i - aiJsonDataCollection.Count].tag;
                                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<PI_WEB_API_BASIC_CREDENTIALS>");
                                     var response3 = await client.GetAsync(Url3);
                                     response3.EnsureSuccessStatusCode();
@@ -535,7 +535,7 @@ namespace lanlaLor.ViewModels
                             {
                                 try
                                 {
-                                    var Url3 = "https://historian.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
+                                    var Url3 = "https://historian.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
                                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<PI_WEB_API_BASIC_CREDENTIALS>");
                                     var response3 = await client.GetAsync(Url3);
                                     response3.EnsureSuccessStatusCode();

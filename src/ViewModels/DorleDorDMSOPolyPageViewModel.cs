@@ -129,7 +129,7 @@ namespace lanlaLor.ViewModels
 
                             try
                             {
-                                var url = "https://pivision.plantops.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i0].server + "\\" + aiJsonDataCollection[i0].tag;  
+                                var url = "https://pivision.plantops.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i0].server + "\\" + aiJsonDataCollection[i0].tag;  
 
                                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "BASE64_CREDENTIALS_PLACEHOLDER");
 
@@ -380,7 +380,7 @@ namespace lanlaLor.ViewModels
                         {
                             try
                             {
-                                var url = "https://pivision.plantops.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i0].server + "\\" +
+                                var url = "https://pivision.plantops.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i0].server + "\\" +
                                     aiJsonDataCollection[i0].tag;
 
                                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "BASE64_CREDENTIALS_PLACEHOLDER");

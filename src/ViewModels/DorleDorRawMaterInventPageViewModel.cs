@@ -393,7 +393,7 @@ namespace lanlaLor.ViewModels
               try
               {
                 // The lookup path is built from the server and tag of each entry in the tag list.
-                string url = "https://pivision.plant.example/piwebapi/points?path=\\" + " " + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
+                string url = "https://pivision.plant.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
 
                 // The header is set after the tag-list request, so that request goes out without
                 // it. Every historian request that follows on this client carries it.
@@ -652,7 +652,7 @@ namespace lanlaLor.ViewModels
             {
               try
               {
-                string url = "https://pivision.plant.example/piwebapi/points?path=\\" + " " + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
+                string url = "https://pivision.plant.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i].server + "\\" + aiJsonDataCollection[i].tag;
 
                 // The header is reassigned before every request, and each pass uses a new client,
                 // so each refresh carries it from its first request.

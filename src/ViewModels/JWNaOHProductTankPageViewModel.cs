@@ -189,7 +189,7 @@ namespace lanlaLor.ViewModels
                             // ends the whole refresh instead.
                             try
                             {
-                                var uri = "https://pivision.plant-data.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i].server + @"\" + aiJsonDataCollection[i].tag;
+                                var uri = "https://pivision.plant-data.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i].server + @"\" + aiJsonDataCollection[i].tag;
                                 // The header stays on DefaultRequestHeaders, so it also goes with
                                 // the value request that follows.
                                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");
@@ -346,7 +346,7 @@ namespace lanlaLor.ViewModels
                         {
                             try
                             {
-                                var uri = "https://pivision.plant-data.example/piwebapi/points?path=\\ " + aiJsonDataCollection[i].server + @"\" + aiJsonDataCollection[i].tag;
+                                var uri = "https://pivision.plant-data.example/piwebapi/points?path=\\\\" + aiJsonDataCollection[i].server + @"\" + aiJsonDataCollection[i].tag;
                                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", "<BASIC_AUTH_CREDENTIALS>");
                                 var response = await httpClient.GetAsync(uri);
                                 response.EnsureSuccessStatusCode();

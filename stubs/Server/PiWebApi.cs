@@ -22,7 +22,7 @@ namespace Server
             app.MapGet("/piwebapi/points", (HttpContext c) => Answer(c, store, (data, now) =>
             {
                 string path = (string)c.Request.Query["path"] ?? "";
-                string[] parts = path.TrimStart('\\', ' ').Split('\\', 2);
+                string[] parts = path.StartsWith(@"\\") ? path.Substring(2).Split('\\', 2) : new string[0];
                 Tag tag = parts.Length == 2 ? Find(data, parts[0].Trim(), parts[1].Trim()) : null;
                 return tag == null
                     ? Error(404, $"PI Point not found '{path}'.")
