@@ -176,8 +176,14 @@ namespace lanlaLor.ViewModels
                 // rewrites Value and TimeStamp on the existing items.
                 if (Data.Any() == false)
                 {
+                    // A first load that is still running is not started again.
+                    if (IsRunning1)
+                    {
+                        return;
+                    }
                     IsRunning1 = true;
                     IsRunning2 = false;
+                    Data2.Clear();
                     // One HttpClient serves every request of a single pass and is disposed when
                     // the pass ends.
                     using (var client = new HttpClient())
@@ -204,6 +210,7 @@ namespace lanlaLor.ViewModels
                         // analog count.
                         for (int i = 0; i < aiJsonDataCollection.Count + diJsonDataCollection.Count; i++)
                         {
+                            int countBefore = Data2.Count;
                             if (i < aiJsonDataCollection.Count)
                             {
                                 try
@@ -480,6 +487,13 @@ namespace lanlaLor.ViewModels
                                 {
                                 }
                             }
+                            // A tag that added no row gets one with its name only, so that the
+                            // rows keep the tag order.
+                            if (Data2.Count == countBefore)
+                            {
+                                PITag tag = i < aiJsonDataCollection.Count ? aiJsonDataCollection[i] : diJsonDataCollection[i - aiJsonDataCollection.Count];
+                                Data2.Add(new LinkValue3 { Name = Convert.ToString(tag.tag) });
+                            }
                         }
                         // OrderBy returns the same LinkValue3 objects, so Data holds the very
                         // instances stored in Data2, only ordered by Name. A later write to
@@ -658,8 +672,8 @@ namespace lanlaLor.ViewModels
                         // Data was built by the same Name sort, so position i in Data3 and
                         // position i in Data refer to rows with the same Name.
                         Data3 = new ObservableCollection<LinkValue3>(Data2.OrderBy(item => item.Name));
-                        // The loop bound is the combined tag count, not Data.Count, so it assumes
-                        // one row per tag.
+                        // The loop bound is the combined tag count, not Data.Count; the first load
+                        // builds one row per tag.
                         for (int i = 0; i < aiJsonDataCollection.Count + diJsonDataCollection.Count; i++)
                         {
                             Data[i].Value = Data3[i].Value;
@@ -670,6 +684,7 @@ namespace lanlaLor.ViewModels
             }
             catch (Exception)
             {
+                IsRunning1 = false;
                 // A bare throw rethrows the same exception with its original stack trace.
                 throw;
             }
