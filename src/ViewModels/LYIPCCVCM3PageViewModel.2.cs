@@ -12,8 +12,8 @@ namespace lanlaLor.ViewModels
     public partial class LYIPCCVCM3PageViewModel
     {
         /// <summary>
-        /// The count is read as on the UT3 stack page: the value of the first record the point's
-        /// Links.Recorded URL returns with maxCount=1. An empty Items array throws here.
+        /// The count is read as on the UT3 stack page: the value of the newest record of the last
+        /// day that the point's Links.Recorded URL returns. An empty Items array throws here.
         /// </summary>
         async Task<string> getAsyncCountData(string valueTag)
         {
@@ -28,7 +28,7 @@ namespace lanlaLor.ViewModels
                 response.EnsureSuccessStatusCode();     //200
                 JObject Obj1 = JObject.Parse(await response.Content.ReadAsStringAsync());
 
-                HttpResponseMessage response1 = await client.GetAsync(Obj1["Links"]["Recorded"] + "?maxCount=1");
+                HttpResponseMessage response1 = await client.GetAsync(Obj1["Links"]["Recorded"] + "?startTime=*&endTime=*-1d&maxCount=1");
                 response1.EnsureSuccessStatusCode();     //200
                 JObject Obj = JObject.Parse(await response1.Content.ReadAsStringAsync());
 
