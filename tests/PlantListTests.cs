@@ -47,6 +47,12 @@ namespace lanlaLor.Tests
         {
             using var h = Harness.Start();
             h.LogIn();
+            // The historian does not know the first AI tag: it keeps a row of its own, so the
+            // others' values land on their own rows.
+            var tags = Lists(h, "DorleDorDMFPoly").Count();
+            var data = h.Data;
+            data["tags"].AsArray().First(t => (string)t["name"] == "DMFP-TI-301.PV")["server"] = "UNKNOWN";
+            File.WriteAllText(h.DataFile, data.ToJsonString());
             h.Tap("仁武台麗朗廠");
             using var requests = new PiRequests("historian.example");
             // Opened and left: this page's timer must stop.
@@ -57,17 +63,17 @@ namespace lanlaLor.Tests
             // Opened again: its first load, then one refresh with the changed values.
             var screen = h.Tap("DMF重合");
             Assert.Contains("| Run |", Row(screen, "DMFP-P301.ST"));
-            var data = h.Data;
+            Row(screen, "DMFP-TI-301.PV");
+            data = h.Data;
             Add(data, "DMFP-P301.ST", "Stop");
-            Add(data, "DMFP-TI-301.PV", 77.5);
+            Add(data, "DMFP-PI-301.PV", 77.5);
             File.WriteAllText(h.DataFile, data.ToJsonString());
             Assert.True(h.Phone.WaitFor("| Stop |", 40), h.Phone.Screen());
             screen = h.Phone.Do("screen");
             Assert.Contains("| Stop |", Row(screen, "DMFP-P301.ST"));
-            Assert.Contains("| 77.50 |", Row(screen, "DMFP-TI-301.PV"));
+            Assert.Contains("| 77.50 |", Row(screen, "DMFP-PI-301.PV"));
             // The left page's timer (due first) asked nothing: only the shown page's two passes of
             // point lookups, one per tag each.
-            var tags = Lists(h, "DorleDorDMFPoly").Count();
             Assert.Equal(2 * tags, requests.Count - left);
         }
 
