@@ -629,8 +629,8 @@ namespace lanlaLor.ViewModels
                     }
                     else
                     {
-                        // Points are appended to Data without clearing it, so a later load adds to
-                        // whatever earlier loads left.
+                        // Points are appended to Data without clearing it; a picked-range load
+                        // clears Data before it adds its own.
                         for (int index = 0; index < JsonDataCollection.Count; index++)
                         {
                             // A plain double takes this branch. Any other value, such as a status
