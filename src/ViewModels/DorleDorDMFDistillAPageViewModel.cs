@@ -497,8 +497,8 @@ namespace lanlaLor.ViewModels
                                     Jarr42 = Convert.ToString(Obj12["Timestamp"].Value<JValue>());
 
                                     // Data2[i] is the row for aiJsonDataCollection[i], as the first
-                                    // load adds one row per tag, in tag-list order. Only Value and TimeStamp
-                                    // are refreshed; Name, Descriptor and WebID keep their
+                                    // load adds one row per tag, in tag-list order. Only Value and
+                                    // TimeStamp are refreshed; Name, Descriptor and WebID keep their
                                     // first-load values.
                                     Data2[i].Value = Jarr41.ToString("0.00");
                                     Data2[i].TimeStamp = Convert.ToDateTime(DateTime.Parse(Jarr42).ToString("yyyy/MM/dd HH:mm:ss"))
