@@ -6,7 +6,7 @@ using Xunit;
 
 namespace lanlaLor.Tests
 {
-    /// <summary>Issue 11: 環境監控 -> 仁武廠區 -> CEMS stacks and CWMS discharge points, with their readings.</summary>
+    /// <summary>環境監控 -> 仁武廠區 -> CEMS stacks and CWMS discharge points, with their readings.</summary>
     public class EnvironmentTests
     {
         static readonly (string Item, string Unit)[] CemsItems =

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace lanlaLor.Tests
 {
-    /// <summary>Issue 12: 環境監控 -> 林園廠區 -> IPCC, the unit pages with their detectors' readings and counts.</summary>
+    /// <summary>環境監控 -> 林園廠區 -> IPCC, the unit pages with their detectors' readings and counts.</summary>
     public class IpccTests
     {
         static readonly string[] Tiles = { "PVC1", "PVC2", "UT1", "UT2", "UT3", "VCM1", "VCM2", "VCM3", "PP1", "PP2", "PP3", "PP4", "PP5", "PP6" };

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace lanlaLor.Tests
 {
-    /// <summary>Issue 8: 訊息列表 (list, read flags, filter, trend link) and 訊息設定 (subscriptions).</summary>
+    /// <summary>訊息列表 (list, read flags, filter, trend link) and 訊息設定 (subscriptions).</summary>
     public class MessageTests
     {
         // One message row of the screen: "N [row] yyyy-MM-dd HH:mm:ss | 已讀/未讀 | text".

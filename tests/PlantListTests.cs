@@ -12,10 +12,10 @@ using Xunit;
 
 namespace lanlaLor.Tests
 {
-    /// <summary>Issue 10: the DorleDor and JWNaOH plant list pages.</summary>
+    /// <summary>The DorleDor and JWNaOH plant list pages.</summary>
     public class PlantListTests
     {
-        // Job 1: 仁武台麗朗廠 opens DorleDorHomePage; each tile's list shows every tag of its area's lists.
+        // 仁武台麗朗廠 opens DorleDorHomePage; each tile's list shows every tag of its area's lists.
         [Fact]
         public void DorleDorTilesListTheirTags()
         {
@@ -41,7 +41,7 @@ namespace lanlaLor.Tests
             }
         }
 
-        // Job 2: a changed value shows after the next 30 s refresh; a list left stops refreshing.
+        // A changed value shows after the next 30 s refresh; a list left stops refreshing.
         [Fact]
         public void DMFPolyRefreshesEveryThirtySecondsUntilLeft()
         {
@@ -77,7 +77,7 @@ namespace lanlaLor.Tests
             Assert.Equal(2 * tags, requests.Count - left);
         }
 
-        // Job 3: 仁武鹼廠 opens JWNaOHHomePage; its two lists show their tags, and a tap opens the tag's trend.
+        // 仁武鹼廠 opens JWNaOHHomePage; its two lists show their tags, and a tap opens the tag's trend.
         [Fact]
         public void JWNaOHListsShowTagsAndOpenTrend()
         {

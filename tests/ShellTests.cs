@@ -8,7 +8,7 @@ using Xunit;
 
 namespace lanlaLor.Tests
 {
-    /// <summary>Issue 7: login, home menu, side menu and web page.</summary>
+    /// <summary>Login, home menu, side menu and web page.</summary>
     public class ShellTests
     {
         // The entries the home menu lists, top to bottom (without 訊息列表's "N | " unread badge).

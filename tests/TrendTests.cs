@@ -7,15 +7,15 @@ using Xunit;
 
 namespace lanlaLor.Tests
 {
-    /// <summary>Issue 9: the trend pages of a tapped tag and of a message's tags.</summary>
+    /// <summary>The trend pages of a tapped tag and of a message's tags.</summary>
     public class TrendTests
     {
-        // Job 1: a DorleDor tag's recorded values of the last 7 hours, then of a picked start and end.
+        // A DorleDor tag's recorded values of the last 7 hours, then of a picked start and end.
         [Fact]
         public void TagTrendPlotsLastSevenHoursThenPickedRange() =>
             PlotsLastSevenHoursThenPickedRange("仁武台麗朗廠", "原物料存量", "RM-AN-LI-601.PV", "[TagTrendPage]");
 
-        // Job 2: the same for a tag of a JWNaOH list, on JWNaOHTrendPage.
+        // The same for a tag of a JWNaOH list, on JWNaOHTrendPage.
         [Fact]
         public void JWNaOHTrendPlotsLastSevenHoursThenPickedRange() =>
             PlotsLastSevenHoursThenPickedRange("仁武鹼廠", "片鹼加熱爐", "NAOH-FB-TI-701.PV", "[JWNaOHTrendPage]");
@@ -56,7 +56,7 @@ namespace lanlaLor.Tests
             Assert.DoesNotContain("[alert]", screen);
         }
 
-        // Job 3: a message with tags opens HistoricaltrendPage; the settings and the arrows change the window.
+        // A message with tags opens HistoricaltrendPage; the settings and the arrows change the window.
         [Fact]
         public void HistoricaltrendFollowsSettingsAndMoves()
         {
