@@ -24,7 +24,7 @@ namespace lanlaLor.ViewModels
             SearchCommand = new DelegateCommand(async () =>
             {
                 NavigationParameters para = new NavigationParameters ();
-                AlertMessageSettingPara tmp = new AlertMessageSettingPara()
+                AlertMessageSettingPara searchPara = new AlertMessageSettingPara()
                 {
                     PageSize = alertMessageSettingPara.PageSize,
                     BeginDate = BeginDate,
@@ -35,7 +35,7 @@ namespace lanlaLor.ViewModels
                 };
                 // Same key that OnNavigatedTo reads, so the caller gets the settings back under
                 // that name.
-                para.Add("AlertMessageSettingPara", tmp);
+                para.Add("AlertMessageSettingPara", searchPara);
                 await _navigationService.GoBackAsync(para);
 
             });

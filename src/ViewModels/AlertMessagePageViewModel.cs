@@ -42,7 +42,7 @@ namespace lanlaLor.ViewModels
             }
         }
 
-        private AlertPickerItem fooAlertPickerItem;
+        private AlertPickerItem alertPickerItem;
         private readonly INavigationService _navigationService;
         private readonly MsgRecordGetManager msgRecordGetManager;
         private readonly LoginManager loginManager;
@@ -622,7 +622,7 @@ namespace lanlaLor.ViewModels
         {
             foreach (var item in msgRecordGetManager.Items.Data)
             {
-                fooAlertPickerItem = new AlertPickerItem()
+                alertPickerItem = new AlertPickerItem()
                 {
                     Datetime = item.TimeStamp.ToString(),
                     IsReaded = item.IsRead,
@@ -636,8 +636,8 @@ namespace lanlaLor.ViewModels
                 DateTime timestampDateTime = new DateTime(1970, 1, 1, 0, 0, 0);
                 timestampDateTime = timestampDateTime.AddSeconds(item.TimeStamp);
                 // This format must match the fixed offsets parsed in ShowAlertTrendCommand.
-                fooAlertPickerItem.Datetime = timestampDateTime.ToString("yyyy-MM-dd HH:mm:ss");
-                AlertPickerItems.Add(fooAlertPickerItem);
+                alertPickerItem.Datetime = timestampDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+                AlertPickerItems.Add(alertPickerItem);
             }
         }
     }

@@ -1082,11 +1082,9 @@ namespace lanlaLor.ViewModels
             int value = 0;
             // Both ends of the window are taken one day back from now. The start is cut to
             // midnight of that date, and the end keeps the time of day.
-            var tmp1 = DateTime.UtcNow.AddDays(-1);
-            var start = DateTime.SpecifyKind(tmp1, DateTimeKind.Utc).Date.ToString();
+            var start = DateTime.SpecifyKind(DateTime.UtcNow.AddDays(-1), DateTimeKind.Utc).Date.ToString();
 
-            var tmp2 = DateTime.UtcNow.AddDays(-1);
-            var end = DateTime.SpecifyKind(tmp2, DateTimeKind.Utc).ToString();
+            var end = DateTime.SpecifyKind(DateTime.UtcNow.AddDays(-1), DateTimeKind.Utc).ToString();
             var starty = String.Format("{0:yyyy-MM-ddT00:00:00.000+08:00}", start);
             var endy = String.Format("{0:yyyy-MM-ddTHH:mm:ss.000+08:00}", end);
             

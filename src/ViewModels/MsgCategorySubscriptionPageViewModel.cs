@@ -47,7 +47,7 @@ namespace lanlaLor.ViewModels
         private ObservableCollection<MsgSubscriptionNode> msgSubscriptionNodes = new ObservableCollection<MsgSubscriptionNode>();
         private List<MsgSubscriptionNode> hasChangedMsgSubscriptionNodes = new List<MsgSubscriptionNode>();
         private MsgSubscriptionNode msgSubscriptionNodeSelectedItem;
-        private MsgSubscriptionNode fooLastItem;
+        private MsgSubscriptionNode lastNode;
         #endregion 訂閱對象區
 
         #region 命令區
@@ -80,28 +80,28 @@ namespace lanlaLor.ViewModels
                 }
                 // Captured before any change, because RefreshAllItemText at the end rewrites
                 // SelectAllText and both branches below must use the label as it was when tapped.
-                var helper = SelectAllText;
+                var tappedText = SelectAllText;
                 // Every node is rewritten while the list is disconnected, and it is reconnected
                 // only after the loop.
                 DisconnectListviewDelegate?.Invoke();
                 // Last() requires at least one node in the list.
-                fooLastItem = MsgSubscriptionNodes.Last();
-                bool foo = false;
+                lastNode = MsgSubscriptionNodes.Last();
+                bool newState = false;
                 BeginAllOperation = true;
                 CompletionLoading = false;
-                if (helper == "全選")
+                if (tappedText == "全選")
                 {
-                    foo = true;
-                    fooLastItem.IsEnabled = false;
+                    newState = true;
+                    lastNode.IsEnabled = false;
                 }
                 else
                 {
-                    foo = false;
-                    fooLastItem.IsEnabled = true;
+                    newState = false;
+                    lastNode.IsEnabled = true;
                 }
                 foreach (var item in MsgSubscriptionNodes)
                 {
-                    item.IsEnabled = foo;
+                    item.IsEnabled = newState;
                 }
                 ConnectListviewDelegate?.Invoke();
                 // Keeps CompletionLoading false for at least 150 ms after the list is reconnected.
@@ -109,7 +109,7 @@ namespace lanlaLor.ViewModels
                 CompletionLoading = true;
                 // The count is assigned outright, either all or none, instead of being counted
                 // item by item.
-                if (helper == "全選")
+                if (tappedText == "全選")
                 {
                     AllCheckedItems = AllItems;
                 }
@@ -177,19 +177,19 @@ namespace lanlaLor.ViewModels
                 return;
             }
             MsgUpdateSubBatchQueryString m;
-            int foo1 = 0;
-            int fooLenght = msgSubscriptionManager.Items.Data.Count;
-            for (int i = 0; i < fooLenght; i++)
+            int changed = 0;
+            int dataCount = msgSubscriptionManager.Items.Data.Count;
+            for (int i = 0; i < dataCount; i++)
             {
                 if (msgSubscriptionManager.Items.Data[i].IsEnabled != MsgSubscriptionNodes[i].IsEnabled)
                 {
-                    foo1 = 1;
+                    changed = 1;
                     break;
                 }
             }
-            bool hasDatanChanged = foo1 == 1;
+            bool hasDataChanged = changed == 1;
 
-            if (hasDatanChanged)
+            if (hasDataChanged)
             {
                 // The loading dialog is disposed when the using block ends, including on the early
                 // returns after a failed batch.
@@ -197,23 +197,23 @@ namespace lanlaLor.ViewModels
                 {
                     // Yields so the loading dialog can appear before the requests start.
                     await Task.Yield();
-                    foreach (var fooState in AllState)
+                    foreach (var state in AllState)
                     {
-                        var foo = MsgSubscriptionNodes.Where(x => x.IsEnabled == fooState).ToList();
-                        if (foo.Count > 0)
+                        var nodesInState = MsgSubscriptionNodes.Where(x => x.IsEnabled == state).ToList();
+                        if (nodesInState.Count > 0)
                         {
                             m = new MsgUpdateSubBatchQueryString()
                             {
-                                IsEnabled = fooState,
+                                IsEnabled = state,
                                 Token = this.loginManager.Items.Data.Token,
                             };
-                            foreach (var item in foo)
+                            foreach (var item in nodesInState)
                             {
                                 // Sends only codes whose loaded state differs from the target
                                 // state. For example, loaded A=true and B=false, now A=false and
                                 // B=false: the true pass sends nothing, the false pass sends [A],
                                 // and UpdatedRecords is 1.
-                                if (HasLoadedMsgSubscriptionDatums.FirstOrDefault(x => x.MsgCode == item.MsgCode && x.IsEnabled == fooState) == null)
+                                if (HasLoadedMsgSubscriptionDatums.FirstOrDefault(x => x.MsgCode == item.MsgCode && x.IsEnabled == state) == null)
                                 {
                                     m.msgCodes.Add(item.MsgCode);
                                     UpdatedRecords += 1;
@@ -243,7 +243,7 @@ namespace lanlaLor.ViewModels
                     {
                         try
                         {
-                            for (int i = 0; i < fooLenght; i++)
+                            for (int i = 0; i < dataCount; i++)
                             {
                                 msgSubscriptionManager.Items.Data[i].IsEnabled = MsgSubscriptionNodes[i].IsEnabled;
                             }
@@ -300,14 +300,14 @@ namespace lanlaLor.ViewModels
                 {
                     try
                     {
-                        var foo = new MsgSubscriptionNode
+                        var node = new MsgSubscriptionNode
                         {
                             IsEnabled = item.IsEnabled,
                             MsgCategoryName = item.MsgCategoryName,
                             MsgCode = item.MsgCode,
                             MsgName = item.MsgName,
                         };
-                        this.MsgSubscriptionNodes.Add(foo);
+                        this.MsgSubscriptionNodes.Add(node);
                         this.HasLoadedMsgSubscriptionDatums.Add(item);
                         // Yields once per 100 added nodes (after the 100th, 200th, and so on) so
                         // the UI can update during large loads. A datum whose node throws is
