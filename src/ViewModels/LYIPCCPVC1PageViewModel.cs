@@ -303,7 +303,7 @@ namespace lanlaLor.ViewModels
                     JObject Obj2 = JObject.Parse(results2);
 
                     //判斷value是否為數值
-                    if (double.TryParse((string)Obj2["Value"].ToString(), out double result))
+                    if (double.TryParse(Obj2["Value"].ToString(), out double result))
                     {
                         // The JSON token is read again as a double and shown with two decimals,
                         // e.g. 3.14159 becomes "3.14". TryParse uses the current culture, so
