@@ -33,15 +33,18 @@ namespace lanlaLor.Tests
             var lastSeven = values.Where(v => v.HoursAgo <= 7).ToList();
             AssertSeries(screen, lastSeven.Count, lastSeven.Last());
 
-            PickRangeAndLoad(h);
-
-            // The picked values take the place of the plotted ones.
+            // The picked values take the place of the plotted ones, and box-select bounds within them draw their lines.
             var picked = values.Where(v => v.HoursAgo > 3.5 && v.HoursAgo <= 10.5).ToList();
-            AssertSeries(h.Phone.Screen(), picked.Count, picked.Last());
+            double low = Math.Ceiling(picked.Min(v => v.Value.GetValue<double>())), high = Math.Floor(picked.Max(v => v.Value.GetValue<double>()));
+            PickRangeAndLoad(h, low, high);
+            screen = h.Phone.Screen();
+            AssertSeries(screen, picked.Count, picked.Last());
+            Assert.Contains($"[line] {low}\n", screen);
+            Assert.Contains($"[line] {high}\n", screen);
         }
 
-        // Picks 10.5 h ago to 3.5 h ago in the settings and queries.
-        static void PickRangeAndLoad(Harness h)
+        // Picks 10.5 h ago to 3.5 h ago and the box-select bounds in the settings and queries.
+        static void PickRangeAndLoad(Harness h, double low, double high)
         {
             var start = DateTime.Now.AddHours(-10.5);
             var end = DateTime.Now.AddHours(-3.5);
@@ -52,6 +55,9 @@ namespace lanlaLor.Tests
             h.Phone.Do($"time {times[0]} {start:HH:mm}");
             h.Phone.Do($"date {dates[1]} {end:yyyy-MM-dd}");
             h.Phone.Do($"time {times[1]} {end:HH:mm}");
+            var bounds = Numbers(h, "[entry] 可不填");
+            h.Phone.Do($"type {bounds[^2]} {low}");
+            h.Phone.Do($"type {bounds[^1]} {high}");
             var screen = h.Tap("[button] 查詢");
             Assert.DoesNotContain("[alert]", screen);
         }

@@ -65,8 +65,9 @@ namespace lanlaLor.ViewModels
         public double Maximum { get; set; }
 
         /// <summary>
-        /// Reset to the same fixed band of ±3,000,000 after every fetch and before a load that uses
-        /// EnterMinimum or EnterMaximum.
+        /// Reset to the fixed band of ±3,000,000 after the opening fetch and before a load that uses
+        /// EnterMinimum or EnterMaximum; a picked range's fetch sets them to the box-select bounds
+        /// that were entered.
         /// </summary>
         public double StripLineStart { get; set; }
 
@@ -760,8 +761,10 @@ namespace lanlaLor.ViewModels
                 Minimum = arr.Min();
                 Maximum = arr.Max();
             }
-            StripLineStart = -3000000.0;
-            StripLineEnd = 3000000.0;
+            // The box-select bounds that were entered draw the strip lines; an empty one keeps the
+            // widest value, where no line shows.
+            StripLineStart = SelectMinimum != "" ? Convert.ToDouble(SelectMinimum) : -3000000.0;
+            StripLineEnd = SelectMaximum != "" ? Convert.ToDouble(SelectMaximum) : 3000000.0;
             IsRunning2 = true;
             IsRunning1 = false;
         }

@@ -1116,9 +1116,9 @@ namespace lanlaLor.ViewModels
                     // Only the three exact spellings "Yes", "YES" and "yes" are counted. Other
                     // casings, numbers and state objects are not. For the items Yes, No, yes the
                     // count is 2.
-                    if (Convert.ToString(Obj["Items"][0]["Items"][j]["Value"].Value<JValue>().ToString()) == "Yes" ||
-                        Convert.ToString(Obj["Items"][0]["Items"][j]["Value"].Value<JValue>().ToString()) == "YES" ||
-                        Convert.ToString(Obj["Items"][0]["Items"][j]["Value"].Value<JValue>().ToString()) == "yes")
+                    if (Convert.ToString(Obj["Items"][0]["Items"][j]["Value"].ToString()) == "Yes" ||
+                        Convert.ToString(Obj["Items"][0]["Items"][j]["Value"].ToString()) == "YES" ||
+                        Convert.ToString(Obj["Items"][0]["Items"][j]["Value"].ToString()) == "yes")
                     {
                         x++;
                     }

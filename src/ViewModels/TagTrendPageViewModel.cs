@@ -818,8 +818,10 @@ namespace lanlaLor.ViewModels
                 Minimum = myDatas.Min();
                 Maximum = myDatas.Max();
             }
-            StripLineStart = -3000000;//一開始設定我自己的StripLine為最大的範圍，這樣才不會顯示我自己的StripLine
-            StripLineEnd = 3000000;//一開始設定我自己的StripLine為最大的範圍，這樣才不會顯示我自己的StripLine
+            // The box-select bounds that were entered draw the strip lines; an empty one keeps the
+            // widest value, where no line shows.
+            StripLineStart = SelectMinimum != "" ? Convert.ToDouble(SelectMinimum) : -3000000;
+            StripLineEnd = SelectMaximum != "" ? Convert.ToDouble(SelectMaximum) : 3000000;
         }
         /// <summary>
         /// Returns the absolute gap between two instants in seconds, as text, so the argument order

@@ -1,6 +1,6 @@
 // Stand-in for the phone: its screen as text. The top page's title and toolbar items, then each visible element in
 // visual-tree order, numbered (labels, entries, buttons, tappable elements, pickers, date/time pickers, switches and
-// check boxes, list items through their templates, chart series, busy indicators, web views), then the dialogs.
+// check boxes, list items through their templates, chart series and lines, busy indicators, web views), then the dialogs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -242,6 +242,11 @@ namespace Device
                     }
                     Add(line, series);
                 }
+                // A horizontal line is drawn where its value lies within the value axis.
+                var axis = chart.SecondaryAxis as NumericalAxis;
+                foreach (var annotation in chart.ChartAnnotations.OfType<HorizontalLineAnnotation>())
+                    if (axis == null || !(annotation.Y1 < axis.Minimum || annotation.Y1 > axis.Maximum))
+                        Add("[line] " + Format(annotation.Y1), annotation);
             }
 
             // Where taps on elements without text run the same command as a tap on an element with text (a box or
